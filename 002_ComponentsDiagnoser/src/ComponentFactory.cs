@@ -1,0 +1,10 @@
+namespace ComponentsDiagnoser
+{
+    public class ComponentFactory
+    {
+        public static IComponentsDiagnose GetComponentsDiagnose()
+        {
+            return new ComponentDiagnose();
+        }
+    }
+}

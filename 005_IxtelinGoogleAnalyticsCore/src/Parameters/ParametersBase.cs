@@ -1,0 +1,9 @@
+namespace Ixtelin.GoogleAnalytics.Core.Parameters
+{
+    public abstract class ParametersBase
+    {
+        protected ParametersBase()
+        {
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using Ixtelin.GoogleAnalytics.Core.Parameters;
+using System;
+
+namespace Ixtelin.GoogleAnalytics.Core.PayloadData
+{
+    public class EventTrackingData : PayloadDataBase
+    {
+        public EventTrackingData(
+            GeneralParameters generalParameters,
+            UserParameters userParameters,
+            EventTrackingParameters eventTrackingParameters)
+            : this(generalParameters,
+            new HitParameters(HitType.Event),
+            userParameters, eventTrackingParameters)
+        {
+        }
+
+        public EventTrackingData(
+            GeneralParameters generalParameters,
+            HitParameters hitParameters,
+            UserParameters userParameters,
+            EventTrackingParameters eventTrackingParameters)
+            : base(generalParameters, hitParameters, userParameters)
+        {
+            if (eventTrackingParameters == null)
+            {
+                throw new ArgumentNullException("eventTrackingParameters");
+            }
+
+            EventTrackingParameters = eventTrackingParameters;
+        }
+
+        protected override string ProducePlainPayloadData()
+        {
+            var temp = InitGenericParameters();
+
+            temp.Add(EventTrackingParameters);
+
+            return temp.ToString();
+        }
+
+        public EventTrackingParameters EventTrackingParameters { get; private set; }
+    }
+}

@@ -1,0 +1,27 @@
+using Ixtelin.Component.FPSServiceEx.Models;
+using System.ComponentModel.Composition;
+using System.Threading.Tasks;
+
+namespace Ixtelin.Component.FPSServiceEx.Handler
+{
+    [Export(typeof(IHandler))]
+    class SetFPSPositionHandler : BaseHandler
+    {
+        public override string Command
+        {
+            get { return "SetFPSPosition"; }
+        }
+
+        protected override Task<HandleResult> DoExecuteAsync(int pid, string json)
+        {
+            return Task.Run(()=>
+            {
+                HandleResult result = null;
+                if (string.IsNullOrEmpty(json)) return result;
+                FPSConfigManager.SetFPSPosition(json, true, true);
+
+                return result;
+            });
+        }
+    }
+}
