@@ -14,7 +14,7 @@ namespace Ixtelin.Evnelia.InstallStats
 {
     class Program
     {
-        private static readonly string StatsBaseURL = "https://telemetry.example";
+        private static readonly string StatsBaseURL = System.Configuration.ConfigurationManager.AppSettings["StatsBaseURL"] ?? "https://telemetry.example";
 
         static void Main(string[] args)
         {

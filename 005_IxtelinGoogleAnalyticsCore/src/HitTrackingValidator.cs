@@ -12,7 +12,7 @@ namespace Ixtelin.GoogleAnalytics.Core
     {
         static HitTrackingValidator()
         {
-            RequestUrl = "https://www.google-analytics.com/debug/collect";
+            RequestUrl = System.Configuration.ConfigurationManager.AppSettings["GADebugCollectURL"] ?? "https://www.google-analytics.com/debug/collect";
         }
 
         #region Public Methods

@@ -14,7 +14,7 @@ namespace Ixtelin.GoogleAnalytics.Core
         {
             ThrowExceptionWhenError = false;
 
-            RequestUrl = "https://www.google-analytics.com/collect";
+            RequestUrl = System.Configuration.ConfigurationManager.AppSettings["GACollectURL"] ?? "https://www.google-analytics.com/collect";
         }
 
         public async Task<SendingHitResult> SendHit(SendMethod method, PayloadDataBase payloadData,

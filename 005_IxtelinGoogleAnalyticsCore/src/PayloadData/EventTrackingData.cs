@@ -36,9 +36,16 @@ namespace Ixtelin.GoogleAnalytics.Core.PayloadData
 
             temp.Add(EventTrackingParameters);
 
+            if (ContentInformationParameters != null)
+            {
+                temp.Add(ContentInformationParameters);
+            }
+
             return temp.ToString();
         }
 
         public EventTrackingParameters EventTrackingParameters { get; private set; }
+
+        public ContentInformationParameters ContentInformationParameters { get; set; }
     }
 }

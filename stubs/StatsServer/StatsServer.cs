@@ -1,0 +1,128 @@
+// Stand-in for the outside install-stats server and the Google Analytics collect endpoints:
+// records every stats request and hit it receives, and checks hits sent to /debug/collect
+// for the Measurement Protocol's required parameters.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Web;
+
+namespace Stubs
+{
+    public class StatsServer : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+
+        // "stats <path?query> auth=<Authorization>" and "hit <payload>", in the order received
+        public List<string> Received { get; } = new List<string>();
+
+        public StatsServer(string prefix)
+        {
+            _listener.Prefixes.Add(prefix);
+            _listener.Start();
+            _listener.BeginGetContext(OnRequest, null);
+        }
+
+        public static void Main(string[] args)
+        {
+            var prefix = args.Length > 0 ? args[0] : "http://localhost:8085/";
+            using (new StatsServer(prefix))
+            {
+                Console.WriteLine("Stats and GA stand-in on " + prefix + " (GET /received lists what came in); Ctrl+C stops it.");
+                System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+            }
+        }
+
+        private void OnRequest(IAsyncResult result)
+        {
+            HttpListenerContext context;
+            try
+            {
+                context = _listener.EndGetContext(result);
+                _listener.BeginGetContext(OnRequest, null);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+
+            var request = context.Request;
+            var path = request.Url.AbsolutePath.TrimEnd('/');
+            string answer = "ok";
+            var status = 200;
+            lock (Received)
+            {
+                if (path.EndsWith("/received"))
+                {
+                    answer = string.Join("\n", Received);
+                }
+                else if (path.EndsWith("/installstat"))
+                {
+                    Record("stats " + request.Url.PathAndQuery + " auth=" + request.Headers["Authorization"]);
+                }
+                else if (path.EndsWith("/collect"))
+                {
+                    var hits = request.HttpMethod == "POST"
+                        ? new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                        : new[] { request.Url.Query.TrimStart('?') };
+                    if (path.EndsWith("/debug/collect"))
+                    {
+                        answer = "{\"hitParsingResult\":[" + string.Join(",", hits.Select(Validate)) + "]}";
+                    }
+                    else
+                    {
+                        foreach (var hit in hits)
+                            Record("hit " + hit);
+                    }
+                }
+                else
+                {
+                    status = 404;
+                    answer = "not found";
+                }
+            }
+
+            var bytes = Encoding.UTF8.GetBytes(answer);
+            context.Response.StatusCode = status;
+            context.Response.ContentLength64 = bytes.Length;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+
+        private void Record(string line)
+        {
+            Received.Add(line);
+            Console.WriteLine(line);
+        }
+
+        private static readonly Dictionary<string, string[]> RequiredByHitType = new Dictionary<string, string[]>
+        {
+            { "event", new[] { "ec", "ea" } },
+            { "transaction", new[] { "ti" } },
+            { "item", new[] { "ti", "in" } },
+            { "social", new[] { "sn", "sa", "st" } },
+            { "timing", new[] { "utc", "utv", "utt" } },
+        };
+
+        private static string Validate(string hit)
+        {
+            var values = HttpUtility.ParseQueryString(hit);
+            var missing = new[] { "v", "tid", "t" }.Where(key => string.IsNullOrEmpty(values[key])).ToList();
+            if (string.IsNullOrEmpty(values["cid"]) && string.IsNullOrEmpty(values["uid"]))
+                missing.Add("cid");
+            string[] forType;
+            if (values["t"] != null && RequiredByHitType.TryGetValue(values["t"], out forType))
+                missing.AddRange(forType.Where(key => string.IsNullOrEmpty(values[key])));
+
+            var messages = missing.Select(key => "{\"messageType\":\"ERROR\",\"description\":\"A value is required for parameter '" + key + "'.\",\"parameter\":\"" + key + "\"}");
+            return "{\"valid\":" + (missing.Count == 0 ? "true" : "false") + ",\"hit\":\"" + HttpUtility.JavaScriptStringEncode(hit) + "\",\"parserMessage\":[" + string.Join(",", messages) + "]}";
+        }
+
+        public void Dispose()
+        {
+            _listener.Close();
+        }
+    }
+}
