@@ -26,8 +26,6 @@ namespace Tests
             }
             using (var server = new StatsServer(Server))
             {
-                // started from its own folder, where its .config lies
-                Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 TestEnv.RunMain("CortexInstallStats");
                 return server.Received.ToArray();
             }

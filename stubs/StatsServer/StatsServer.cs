@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Web;
 
 namespace Stubs
 {
@@ -108,16 +107,20 @@ namespace Stubs
 
         private static string Validate(string hit)
         {
-            var values = HttpUtility.ParseQueryString(hit);
-            var missing = new[] { "v", "tid", "t" }.Where(key => string.IsNullOrEmpty(values[key])).ToList();
-            if (string.IsNullOrEmpty(values["cid"]) && string.IsNullOrEmpty(values["uid"]))
+            // System.Web's HttpUtility is not used: under Mono it swaps in the web configuration, hiding the program's appSettings
+            var values = hit.Split('&').Select(pair => pair.Split(new[] { '=' }, 2))
+                .GroupBy(pair => Uri.UnescapeDataString(pair[0]))
+                .ToDictionary(group => group.Key, group => group.First().Length > 1 ? Uri.UnescapeDataString(group.First()[1].Replace('+', ' ')) : "");
+            Func<string, bool> isMissing = key => !values.ContainsKey(key) || values[key] == "";
+            var missing = new[] { "v", "tid", "t" }.Where(isMissing).ToList();
+            if (isMissing("cid") && isMissing("uid"))
                 missing.Add("cid");
             string[] forType;
-            if (values["t"] != null && RequiredByHitType.TryGetValue(values["t"], out forType))
-                missing.AddRange(forType.Where(key => string.IsNullOrEmpty(values[key])));
+            if (values.ContainsKey("t") && RequiredByHitType.TryGetValue(values["t"], out forType))
+                missing.AddRange(forType.Where(isMissing));
 
             var messages = missing.Select(key => "{\"messageType\":\"ERROR\",\"description\":\"A value is required for parameter '" + key + "'.\",\"parameter\":\"" + key + "\"}");
-            return "{\"valid\":" + (missing.Count == 0 ? "true" : "false") + ",\"hit\":\"" + HttpUtility.JavaScriptStringEncode(hit) + "\",\"parserMessage\":[" + string.Join(",", messages) + "]}";
+            return "{\"valid\":" + (missing.Count == 0 ? "true" : "false") + ",\"hit\":\"" + hit.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\"parserMessage\":[" + string.Join(",", messages) + "]}";
         }
 
         public void Dispose()

@@ -35,7 +35,7 @@ namespace Ixtelin.License.Commons
             return defaultValue;
         }
 
-        public static int ToInt(this string s, int defaultValue)
+        public static int ToInt(this string s, int defaultValue = 0)
         {
             if (string.IsNullOrEmpty(s))
             {
