@@ -9,59 +9,29 @@ using System.Xml.Linq;
 
 namespace Stubs
 {
-    public class LicenseServer : IDisposable
+    public class LicenseServer : LocalHttpServer
     {
-        private readonly HttpListener _listener = new HttpListener();
-
-        public LicenseServer(string prefix)
+        public LicenseServer(string prefix) : base(prefix)
         {
-            _listener.Prefixes.Add(prefix);
-            _listener.Start();
-            _listener.BeginGetContext(OnRequest, null);
         }
 
         public static void Main(string[] args)
         {
-            var prefix = args.Length > 0 ? args[0] : "http://localhost:8086/";
-            using (new LicenseServer(prefix))
-            {
-                Console.WriteLine("Licence stand-in on " + prefix + ", refusing every request; Ctrl+C stops it.");
-                System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
-            }
+            Serve(new LicenseServer(args.Length > 0 ? args[0] : "http://localhost:8086/"), "Licence stand-in, refusing every request,");
         }
 
-        private void OnRequest(IAsyncResult result)
+        protected override string Answer(HttpListenerContext context)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = _listener.EndGetContext(result);
-                _listener.BeginGetContext(OnRequest, null);
-            }
-            catch (Exception)
-            {
-                return;
-            }
-
             var request = context.Request;
             var body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
             Console.WriteLine(request.HttpMethod + " " + request.Url.AbsolutePath);
-            string answer;
             if (request.Url.AbsolutePath.StartsWith("/api/"))
             {
                 // app store: an error object with a "no access" code
                 context.Response.StatusCode = 403;
-                answer = "{\"error\":{\"code\":\"2001\",\"message\":\"Refused by the licence stand-in\"}}";
+                return "{\"error\":{\"code\":\"2001\",\"message\":\"Refused by the licence stand-in\"}}";
             }
-            else
-            {
-                answer = LicenseServiceAnswer(request.Url.AbsolutePath, body).ToString();
-            }
-
-            var bytes = Encoding.UTF8.GetBytes(answer);
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            return LicenseServiceAnswer(request.Url.AbsolutePath, body).ToString();
         }
 
         private static XElement LicenseServiceAnswer(string path, string body)
@@ -86,11 +56,6 @@ namespace Stubs
             return new XElement("COP",
                 new XElement("RequestStatus", timestamp, new XElement("Errno", 0), new XElement("Message", "OK")),
                 new XElement("AppList", new XElement("App", new XElement("ResultCode", resultCode), new XElement("ResultMsg", "Refused by the licence stand-in"))));
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
         }
     }
 }

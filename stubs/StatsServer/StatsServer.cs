@@ -10,43 +10,22 @@ using System.Text;
 
 namespace Stubs
 {
-    public class StatsServer : IDisposable
+    public class StatsServer : LocalHttpServer
     {
-        private readonly HttpListener _listener = new HttpListener();
-
         // "stats <path?query> auth=<Authorization>" and "hit <payload>", in the order received
         public List<string> Received { get; } = new List<string>();
 
-        public StatsServer(string prefix)
+        public StatsServer(string prefix) : base(prefix)
         {
-            _listener.Prefixes.Add(prefix);
-            _listener.Start();
-            _listener.BeginGetContext(OnRequest, null);
         }
 
         public static void Main(string[] args)
         {
-            var prefix = args.Length > 0 ? args[0] : "http://localhost:8085/";
-            using (new StatsServer(prefix))
-            {
-                Console.WriteLine("Stats and GA stand-in on " + prefix + " (GET /received lists what came in); Ctrl+C stops it.");
-                System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
-            }
+            Serve(new StatsServer(args.Length > 0 ? args[0] : "http://localhost:8085/"), "Stats and GA stand-in (GET /received lists what came in)");
         }
 
-        private void OnRequest(IAsyncResult result)
+        protected override string Answer(HttpListenerContext context)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = _listener.EndGetContext(result);
-                _listener.BeginGetContext(OnRequest, null);
-            }
-            catch (Exception)
-            {
-                return;
-            }
-
             var request = context.Request;
             var path = request.Url.AbsolutePath.TrimEnd('/');
             string answer = "ok";
@@ -83,11 +62,8 @@ namespace Stubs
                 }
             }
 
-            var bytes = Encoding.UTF8.GetBytes(answer);
             context.Response.StatusCode = status;
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            return answer;
         }
 
         private void Record(string line)
@@ -121,11 +97,6 @@ namespace Stubs
 
             var messages = missing.Select(key => "{\"messageType\":\"ERROR\",\"description\":\"A value is required for parameter '" + key + "'.\",\"parameter\":\"" + key + "\"}");
             return "{\"valid\":" + (missing.Count == 0 ? "true" : "false") + ",\"hit\":\"" + hit.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\"parserMessage\":[" + string.Join(",", messages) + "]}";
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
         }
     }
 }
