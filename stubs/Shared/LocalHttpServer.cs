@@ -1,6 +1,7 @@
 // Shared by the stand-in servers in stubs/: a local HttpListener that hands each request to Answer
 // and sends back what it returns.
 using System;
+using System.Collections.Specialized;
 using System.Net;
 using System.Text;
 
@@ -47,6 +48,18 @@ namespace Stubs
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
+        }
+
+        /// <summary>Reads an application/x-www-form-urlencoded body.</summary>
+        protected static NameValueCollection ParseForm(string body)
+        {
+            var form = new NameValueCollection();
+            foreach (var pair in body.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var parts = pair.Split(new[] { '=' }, 2);
+                form[Uri.UnescapeDataString(parts[0])] = parts.Length > 1 ? Uri.UnescapeDataString(parts[1].Replace('+', ' ')) : "";
+            }
+            return form;
         }
 
         public void Dispose()

@@ -246,16 +246,5 @@ namespace Stubs
                 throw new Refusal(400, "Not a number: " + s);
             return value;
         }
-
-        private static NameValueCollection ParseForm(string body)
-        {
-            var form = new NameValueCollection();
-            foreach (var pair in body.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                var parts = pair.Split(new[] { '=' }, 2);
-                form[Uri.UnescapeDataString(parts[0])] = parts.Length > 1 ? Uri.UnescapeDataString(parts[1].Replace('+', ' ')) : "";
-            }
-            return form;
-        }
     }
 }
