@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Azubu {
 	public class Azubu {
-		public const string BASEURL = @"http://web-api.azubu.tv/stream/broadcaster-key/";
+		public static readonly string BASEURL = System.Configuration.ConfigurationManager.AppSettings["AzubuBaseURL"] ?? @"http://web-api.azubu.tv/stream/broadcaster-key/";
 
 		public static HRESULT GetStreamInfo(XSplitServicesFrameworkLib.IXSplitServicesPrivateStorage pParams, XSplitServicesFrameworkLib.IXSplitServicesPrivateStorage pResults) {
 			string sKey = null;

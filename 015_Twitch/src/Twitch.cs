@@ -17,6 +17,9 @@ namespace Twitch
 {
     public static class Twitch
     {
+        private static readonly string ApiUrl = System.Configuration.ConfigurationManager.AppSettings["TwitchApiURL"] ?? "https://api.twitch.tv/kraken";
+        private static readonly string ChatDepotUrl = System.Configuration.ConfigurationManager.AppSettings["TwitchChatDepotURL"] ?? "https://chatdepot.twitch.tv";
+
         private class IngestWithPings
         {
             public float average;
@@ -102,7 +105,7 @@ namespace Twitch
 
             byte[] resultData = Encoding.UTF8.GetBytes(result);
 
-            WebRequest request = WebRequest.Create("https://api.twitch.tv/kraken/oauth2/token");
+            WebRequest request = WebRequest.Create(ApiUrl + "/oauth2/token");
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.ContentLength = resultData.Length;
@@ -180,7 +183,7 @@ namespace Twitch
 
             byte[] resultData = Encoding.UTF8.GetBytes(result);
 
-            WebRequest request = WebRequest.Create("https://api.twitch.tv/kraken/oauth2/token");
+            WebRequest request = WebRequest.Create(ApiUrl + "/oauth2/token");
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.ContentLength = resultData.Length;
@@ -235,7 +238,7 @@ namespace Twitch
                 return GenericErrors.S_INVALIDARG;
             }
 
-            WebRequest request = WebRequest.Create("https://api.twitch.tv/kraken/ingests");
+            WebRequest request = WebRequest.Create(ApiUrl + "/ingests");
             request.Method = "GET";
             request.ContentType = "application/x-www-form-urlencoded";
 
@@ -301,7 +304,7 @@ namespace Twitch
                 return GenericErrors.S_INVALIDARG;
             }
 
-            WebRequest request = WebRequest.Create("https://api.twitch.tv/kraken/channel");
+            WebRequest request = WebRequest.Create(ApiUrl + "/channel");
             request.Method = "GET";
             request.ContentType = "application/x-www-form-urlencoded";
 
@@ -362,7 +365,7 @@ namespace Twitch
                 return GenericErrors.S_INVALIDARG;
             }
 
-            WebRequest request = WebRequest.Create("https://api.twitch.tv/kraken/streams/" + channelName);
+            WebRequest request = WebRequest.Create(ApiUrl + "/streams/" + channelName);
             request.Method = "GET";
             request.ContentType = "application/x-www-form-urlencoded";
 
@@ -446,7 +449,7 @@ namespace Twitch
 
             byte[] resultData = Encoding.UTF8.GetBytes(postData);
 
-            WebRequest request = WebRequest.Create("https://api.twitch.tv/kraken/channels/" + channelName);
+            WebRequest request = WebRequest.Create(ApiUrl + "/channels/" + channelName);
             request.Method = "PUT";
             request.ContentType = "application/x-www-form-urlencoded";
             request.ContentLength = resultData.Length;
@@ -517,7 +520,7 @@ namespace Twitch
             string postData = "length=" + length;
             byte[] resultData = Encoding.UTF8.GetBytes(postData);
 
-            WebRequest request = WebRequest.Create("https://api.twitch.tv/kraken/channels/" + channelName + "/commercial");
+            WebRequest request = WebRequest.Create(ApiUrl + "/channels/" + channelName + "/commercial");
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.ContentLength = resultData.Length;
@@ -588,7 +591,7 @@ namespace Twitch
                 direction = "asc";
             }
 
-            WebRequest request = WebRequest.Create("https://api.twitch.tv/kraken/channels/" + channelName + "/follows?direction=" + direction +
+            WebRequest request = WebRequest.Create(ApiUrl + "/channels/" + channelName + "/follows?direction=" + direction +
                                                    "&limit=" + limit + "&offset=" + offset + (random == string.Empty ? "" : "&random=" + random));
             request.Method = "GET";
             request.ContentType = "application/x-www-form-urlencoded";
@@ -689,7 +692,7 @@ namespace Twitch
                 direction = "asc";
             }
 
-            WebRequest request = WebRequest.Create("https://api.twitch.tv/kraken/channels/" + channelName + "/subscriptions?direction=" + direction +
+            WebRequest request = WebRequest.Create(ApiUrl + "/channels/" + channelName + "/subscriptions?direction=" + direction +
                                                    "&limit=" + limit + "&offset=" + offset);
             request.Method = "GET";
             request.ContentType = "application/x-www-form-urlencoded";
@@ -771,7 +774,7 @@ namespace Twitch
             string timeout = pParams.TryGetProperty("timeout");
             string interval = pParams.TryGetProperty("interval");
 
-            WebRequest request = WebRequest.Create("https://api.twitch.tv/kraken/ingests");
+            WebRequest request = WebRequest.Create(ApiUrl + "/ingests");
             request.Method = "GET";
             request.ContentType = "application/x-www-form-urlencoded";
 
@@ -981,7 +984,7 @@ namespace Twitch
                 return GenericErrors.S_INVALIDARG;
             }
 
-            WebRequest request = WebRequest.Create("https://chatdepot.twitch.tv/room_memberships?oauth_token=" + Uri.EscapeDataString(accessToken));
+            WebRequest request = WebRequest.Create(ChatDepotUrl + "/room_memberships?oauth_token=" + Uri.EscapeDataString(accessToken));
             request.Method = "GET";
 
             WebResponse response = request.GetResponse();
