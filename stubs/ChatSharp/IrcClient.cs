@@ -68,7 +68,7 @@ namespace ChatSharp
         private readonly IrcUser _user;
         private TcpClient _tcp;
         private StreamWriter _writer;
-        private bool _quit;
+        private volatile bool _quit;
 
         public IrcClient(string serverAddress, IrcUser user, bool useSSL = false)
         {
@@ -146,8 +146,8 @@ namespace ChatSharp
 
         public void Quit(string reason)
         {
-            SendRawMessage("QUIT :{0}", reason ?? "");
             _quit = true;
+            SendRawMessage("QUIT :{0}", reason ?? "");
             _tcp.Close();
         }
 
