@@ -3,13 +3,17 @@ using System.Windows.Media.Animation;
 
 namespace ElementSprite
 {
-	public class ActionStage : Stage
+	public partial class ActionStage : Stage
 	{
 		internal ActionStageExecutor CreateExecutor(FrameworkElement element)
 		{
 			return new ActionStageExecutor(element);
 		}
 
+		/// <summary>
+		/// Generates the storyboard.
+		/// </summary>
+		/// <param name="element">The element.</param>
 		public virtual Storyboard GenerateStoryboard(UIElement element)
 		{
 			var storyBoard = new Storyboard();

@@ -6,12 +6,8 @@ namespace ElementSprite
     /// <summary>
     /// 执行一个动作
     /// </summary>
-    public abstract class ActionStage : Stage
+    /// <remarks>GenerateStoryboard (ActionStage.2.cs) is overridden by each stage.</remarks>
+    public abstract partial class ActionStage : Stage
     {
-        /// <summary>
-        /// Generates the storyboard.
-        /// </summary>
-        /// <param name="element">The element.</param>
-        public abstract Storyboard GenerateStoryboard(UIElement element);
     }
 }

@@ -14,5 +14,6 @@ namespace ElementSprite
         Quartic,
         Quintic,
         Sine,
+        Power,
     }
 }
