@@ -8,7 +8,7 @@ namespace Azubu
     ///     The entry the XSplit services framework loads: hands the "Azubu" service's methods on to
     ///     <see cref="Azubu" />, as 015's XSplitService does for Twitch.
     /// </summary>
-    [Guid("517AA835-C9AE-4A1E-B57D-A690E53C6B37"),
+    [Guid("6EE7F001-C7D7-4FA3-B721-C6F696AA0622"),
     ClassInterface(ClassInterfaceType.None),
     ComVisible(true)
     ]

@@ -519,7 +519,7 @@ namespace Ixtelin.Component.FPSServiceEx
 
         }
 
-        internal static Task SetIsPressToTalkAsync(bool isPressToTalk, bool notifyJs, bool notifyCortex)
+        internal static Task SetIsPressToTalkAsync(bool isPressToTalk, bool notifyJs = true, bool notifyCortex = true)
         {
             return Task.Run(() =>
             {

@@ -10,7 +10,6 @@ using System.Diagnostics;
 using Ixtelin.Evnelia.Model;
 using Ixtelin.Component.FPSServiceEx.Native;
 using Timer = System.Timers.Timer;
-using Ixtelin.Evnelia.Model.Core;
 using System.Windows;
 using Ixtelin.Component.FPSServiceEx.Models;
 using Ixtelin.Component.FPSServiceEx.Models.InGame;
@@ -30,7 +29,7 @@ namespace Ixtelin.Component.FPSServiceEx
             {
                 await ClearXsplitWaterMarkAsync();
             }
-            else if (!(!streamingConfig.UseAutomaticSetting && streamingConfig.VideoResolution < VideoResolutionType.Resolution1080P) || streamingConfig.FPS == 60)
+            else if (!(!streamingConfig.UseAutomaticSetting && streamingConfig.VideoResolution < Resolution.Res1080p) || streamingConfig.FPS == 60)
             {
                 await XSplitGameCasterEx.Instance.SetWatermarkAsync(FPSConfigManager.DefaultWatermarkPath);
             }

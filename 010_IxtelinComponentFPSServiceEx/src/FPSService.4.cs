@@ -1,21 +1,9 @@
-using Ixtelin.CloudApiClient;
-using Ixtelin.CloudApiClient.Models;
-using Ixtelin.ComponentModel;
-using Ixtelin.Component.FPSServiceEx.Components;
 using Ixtelin.Component.FPSServiceEx.Models;
 using Ixtelin.Component.FPSServiceEx.Models.InGame;
 using Ixtelin.Component.FPSServiceEx.Native;
-using Ixtelin.Component.FPSServiceEx.Storage;
-using Ixtelin.Component.FPSServiceEx.XSplitStreamExAuto.Core.Common;
-using Ixtelin.Component.FPSServiceEx.Xsplit;
 using Ixtelin.Evnelia.Model;
 using Ixtelin.Evnelia.Model.FPS;
-using Ixtelin.Evnelia.Model.Native;
 using Ixtelin.Evnelia.Model.System;
-using Ixtelin.Service;
-using Ixtelin.Service.Messages.Base;
-using Ixtelin.Toolkit.Api;
-using Ixtelin.Toolkit.Logger;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -299,7 +287,7 @@ namespace Ixtelin.Component.FPSServiceEx
             }
         }
 
-        public async Task NotifyConsoleViewer(string action, string data)
+        public async Task NotifyConsoleViewer(string action, string data = null)
         {
             if (windowMessageHelper != null)
             {

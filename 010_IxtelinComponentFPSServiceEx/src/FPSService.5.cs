@@ -2,22 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
-using Ixtelin.Evnelia.Model.ProductInfo.HotSpotInfo;
 using Ixtelin.Component.FPSServiceEx.StreamingWrappers;
 using Ixtelin.Evnelia.Model.FPS;
 using Ixtelin.Evnelia.Model;
 using Ixtelin.Evnelia.Model.System;
 
-using Ixtelin.Genie.Utilities.Process;
 
-using Ixtelin.Component.FPSServiceEx.IPC;
 using Ixtelin.Component.FPSServiceEx.Models;
 using Ixtelin.Component.FPSServiceEx.Models.InGame;
 using Ixtelin.Component.FPSServiceEx.Native;
-using RestComponent.Logger;
 using System.IO;
 using Ixtelin.Component.FPSServiceEx.Models.Account;
-using Ixtelin.Evnelia.Model.AFRecordInfo;
 using Newtonsoft.Json;
 using IxtelinCortex.GoogleAnalytics;
 using System.Threading.Tasks;

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Ixtelin.Component.FPSServiceEx.Http;
 using Ixtelin.Component.FPSServiceEx.Models;
 using Ixtelin.Component.FPSServiceEx.Native;
-using Ixtelin.Component.FPSServiceEx.Models.QA;
 
 namespace Ixtelin.Component.FPSServiceEx
 {

@@ -2,7 +2,6 @@ using Ixtelin.Component.FPSServiceEx.Models;
 using Ixtelin.Component.FPSServiceEx.Models.Account;
 using Ixtelin.Component.FPSServiceEx.Models.InGame;
 using Ixtelin.Component.FPSServiceEx.StreamingWrappers;
-using Ixtelin.Component.FPSServiceEx.XsplitProcessHandlers;
 using Ixtelin.Evnelia.Model;
 using Ixtelin.Evnelia.Model.FPS;
 using IxtelinCortex.GoogleAnalytics;

@@ -1,8 +1,6 @@
 /*
  * Declares the external audio input choices and the device light states.
  */
-using Ixtelin.GameBooster.Model;
-using Ixtelin.GameBooster.Configuration;
 
 using System.Windows.Interop;
 

@@ -2,17 +2,10 @@ namespace Ixtelin.Component.FPSServiceEx {
     using Ixtelin.Component.FPSServiceEx.Handler;
     using Ixtelin.Component.FPSServiceEx.Models;
     using Ixtelin.Component.FPSServiceEx.Models.Account;
-    using Ixtelin.Component.FPSServiceEx.Models.Cache;
     using Ixtelin.Component.FPSServiceEx.Models.ConsoleViewer;
     using Ixtelin.Component.FPSServiceEx.Models.InGame;
     using Ixtelin.Component.FPSServiceEx.Native;
-    using Ixtelin.Component.FPSServiceEx.Properties;
     using Ixtelin.Component.FPSServiceEx.StreamingWrappers;
-    using Ixtelin.Component.FPSServiceEx.StreamingWrappers.Azubu;
-    using Ixtelin.Component.FPSServiceEx.StreamingWrappers.Huomao;
-    using Ixtelin.Component.FPSServiceEx.StreamingWrappers.Twitch;
-    using Ixtelin.Component.FPSServiceEx.StreamingWrappers.YouTube;
-    using Ixtelin.Component.FPSServiceEx.Extensions;
     using Ixtelin.Evnelia.Model;
     using IxtelinCortex.GoogleAnalytics;
     using System;

@@ -1,5 +1,4 @@
 using Ixtelin.Component.FPSServiceEx;
-using Ixtelin.GameBooster.Model;
 using System;
 using System.Windows;
 using System.Windows.Interop;

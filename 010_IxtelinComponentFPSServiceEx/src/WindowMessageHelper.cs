@@ -115,7 +115,7 @@ namespace Ixtelin.Component.FPSServiceEx
 
 
         //新的发送数据的方法。
-        public Task SendMessageByProcessAsync(string processName, string type, object data)
+        public Task SendMessageByProcessAsync(string processName, string type, object data = null)
         {
             return Task.Run(() =>
             {

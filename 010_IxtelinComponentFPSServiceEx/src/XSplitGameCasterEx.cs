@@ -1,9 +1,9 @@
 using Ixtelin.Component.FPSServiceEx.Native;
-using Ixtelin.Component.FPSServiceEx.Mouse;
 using Ixtelin.Component.FPSServiceEx.Models;
 using Ixtelin.Component.FPSServiceEx.Models.InGame;
 using Ixtelin.Component.FPSServiceEx.Models.Native;
 using Ixtelin.Component.FPSServiceEx.Native.NativeWrapper;
+using NativeWrapper = Ixtelin.Component.FPSServiceEx.Native.NativeWrapper;
 using Ixtelin.Evnelia.Model;
 using Ixtelin.Evnelia.Model.FPS;
 using System;
@@ -26,7 +26,6 @@ using System.Xml;
 using XSplitGameCasterLib;
 using XSplitServicesFrameworkLib;
 using DirectShowLib;
-using DirectShowLib.DMO;
 using VHMediaCOMLib;
 using Size = Ixtelin.Component.FPSServiceEx.Models.Size;
 
@@ -489,7 +488,7 @@ namespace Ixtelin.Component.FPSServiceEx
                 return temp;
             return 0;
         }
-        public async Task SetWatermarkAsync(String waterMarkImagePath, WatermarkPosition waterPosition)
+        public async Task SetWatermarkAsync(String waterMarkImagePath, WatermarkPosition waterPosition = null)
         {
             _waterMarkImagePath = waterMarkImagePath;
             string format = "<ingame>\r\n   <item file=\"{0}\" config=\"\" pos=\"{1}\" visible=\"1\" keep-aspect=\"1\" />\r\n</ingame>";
@@ -790,7 +789,7 @@ namespace Ixtelin.Component.FPSServiceEx
         }
 
 
-        internal async Task<bool> StartStreaming(XsplitGame xsplitGame, string videoSaveDirectory, Resolution? resolution)
+        internal async Task<bool> StartStreaming(XsplitGame xsplitGame, string videoSaveDirectory, Resolution? resolution = null)
         {
             try
             {

@@ -103,3 +103,45 @@ namespace VHMediaCOMLib
         }
     }
 }
+
+namespace VHMediaCOMLib
+{
+    /// <summary>Unlocks the media library for a licensee.</summary>
+    public interface IVHFilterUnlock
+    {
+        void special_unlock(string name, string key);
+    }
+
+    /// <summary>
+    ///     The stand-in has no locked features: it keeps the licensee name and key it was given and
+    ///     grants nothing.
+    /// </summary>
+    public class VHCOMMediaLibUnlock : IVHFilterUnlock
+    {
+        public string Name { get; private set; }
+
+        public string Key { get; private set; }
+
+        public void special_unlock(string name, string key)
+        {
+            Name = name;
+            Key = key;
+        }
+    }
+
+    /// <summary>A frame of a game's picture, as the game source hands it over.</summary>
+    public interface IXSplitGameSourceWebOverlayFrame
+    {
+        void GetSize(out uint width, out uint height);
+
+        ulong GetTimestamp();
+
+        System.IntPtr GetData();
+    }
+
+    /// <summary>Receives the frames of a game source channel.</summary>
+    public interface IXSplitGameSourceWebOverlayCustom
+    {
+        void OnFrame(IXSplitGameSourceWebOverlayFrame frame);
+    }
+}

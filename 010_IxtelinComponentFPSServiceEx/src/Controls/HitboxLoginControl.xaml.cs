@@ -7,7 +7,6 @@ using Ixtelin.Component.FPSServiceEx.Models;
 using Ixtelin.Component.FPSServiceEx.Models.Account.Hitbox;
 using Ixtelin.Component.FPSServiceEx.StreamingWrappers;
 using Ixtelin.Evnelia.Model.FPS;
-using Ixtelin.Evnelia.Model.LegacyModel;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -6,7 +6,6 @@ using System.ComponentModel.Composition;
 using Ixtelin.Evnelia.Model;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using CefSharp.Event;
 using Ixtelin.Evnelia.Model.System;
 using System.IO;
 

@@ -266,7 +266,7 @@ namespace Ixtelin.Component.FPSServiceEx.Handler
             {
             }
 
-            var startResult = await FPSService.Instance.StartStreamingAsync(xsplitGame, parameter);
+            var startResult = await FPSService.Instance.StartStreamingAsyc(xsplitGame, parameter);
             var isOk = startResult == StartStreamingResult.Noerror || startResult == StartStreamingResult.NoRecording;
             string link = null;
             var currentAccount = FPSService.Instance.CurrentStreamingAccount;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.ComponentModel.Composition;
 using Ixtelin.Evnelia.Model;
 using Ixtelin.Component.FPSServiceEx.Models.InGame;
-using Ixtelin.Component.FPSServiceEx.Config;
 
 namespace Ixtelin.Component.FPSServiceEx.Handler
 {

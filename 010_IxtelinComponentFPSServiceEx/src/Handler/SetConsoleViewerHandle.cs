@@ -4,7 +4,6 @@ using System;
 using System.Threading.Tasks;
 using System.ComponentModel.Composition;
 using Ixtelin.Evnelia.Model;
-using CefSharp.Event;
 using Ixtelin.Evnelia.Model.System;
 using Ixtelin.Component.FPSServiceEx.Native;
 using System.Web.Script.Serialization;

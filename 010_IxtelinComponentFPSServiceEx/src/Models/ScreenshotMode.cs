@@ -8,6 +8,7 @@ namespace Ixtelin.Component.FPSServiceEx.Models
     public enum ScreenshotMode
     {
         FullScreen,
-        Windowed
+        Windowed,
+        MostPopularType = Windowed,
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 
-using Ixtelin.Component.FPSServiceEx.CaptureCard;
 using Ixtelin.Component.FPSServiceEx.Models;
 using Newtonsoft.Json;
 
