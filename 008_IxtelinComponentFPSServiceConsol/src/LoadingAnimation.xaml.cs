@@ -93,7 +93,7 @@ namespace Ixtelin.Component.FPSService.ConsoleViewer
             Script script = new Script();
 
             // A Stage contains a frame of specified duration (in seconds) that can include multiple animations.
-            Stage stage = script.NextStage();
+            ScriptStage stage = script.NextStage();
             // One stage that sets the rotation to 0 and turns it to 360 over a duration of 1,
             // repeating without end until StopAnimation is called.
             stage.Rotate.Set(0).To(360, 1).Repeat();
