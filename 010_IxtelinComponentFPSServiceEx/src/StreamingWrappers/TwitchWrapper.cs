@@ -360,7 +360,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                 query["client_id"] = twitchClientId;
                 query["access_token"] = _info?.Token;
                 var rt = query.QuerySync(serviceName, "GetChannel");
-                var json = rt["json"];
+                var json = rt["responseContent"];
                 JavaScriptSerializer js = new JavaScriptSerializer();
                 // DynamicJsonConverter lets the parsed object be read with member syntax such as
                 // jsonObj.name.
