@@ -54,22 +54,9 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             return new NetworkResult<string>(name);
         }
 
-        private static async Task<NetworkResult<JObject>> CallAsync(HttpMethod method, string path, HttpContent content = null)
+        private static Task<NetworkResult<JObject>> CallAsync(HttpMethod method, string path, HttpContent content = null)
         {
-            try
-            {
-                using (var client = new HttpClient())
-                {
-                    var response = await client.SendAsync(new HttpRequestMessage(method, ApiUrl + path) { Content = content });
-                    var body = await response.Content.ReadAsStringAsync();
-                    return new NetworkResult<JObject>(response.IsSuccessStatusCode ? JObject.Parse(body) : null);
-                }
-            }
-            catch (Exception ex)
-            {
-                FPSService.Instance.PrintLog("Hitbox " + path + " Ex:" + ex.Message);
-                return new NetworkResult<JObject>(null, ex.IsNetWorkError() || ex is HttpRequestException);
-            }
+            return JsonApi.CallAsync("Hitbox", method, ApiUrl + path, null, content);
         }
     }
 }

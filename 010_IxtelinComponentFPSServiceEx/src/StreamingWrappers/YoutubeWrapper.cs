@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 using System.Configuration;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using System.Web;
 using Ixtelin.Component.FPSServiceEx.Models;
@@ -153,25 +152,9 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             _broadcast = null;
         }
 
-        private static async Task<NetworkResult<JObject>> CallAsync(HttpMethod method, string address, string token, HttpContent content = null)
+        private static Task<NetworkResult<JObject>> CallAsync(HttpMethod method, string address, string token, HttpContent content = null)
         {
-            try
-            {
-                using (var client = new HttpClient())
-                {
-                    var request = new HttpRequestMessage(method, address.StartsWith("/") ? ApiUrl + address : address) { Content = content };
-                    if (token != null)
-                        request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
-                    var response = await client.SendAsync(request);
-                    var body = await response.Content.ReadAsStringAsync();
-                    return new NetworkResult<JObject>(response.IsSuccessStatusCode ? JObject.Parse(body) : null);
-                }
-            }
-            catch (Exception ex)
-            {
-                FPSService.Instance.PrintLog("YouTube " + address + " Ex:" + ex.Message);
-                return new NetworkResult<JObject>(null, ex.IsNetWorkError() || ex is HttpRequestException);
-            }
+            return JsonApi.CallAsync("YouTube", method, address.StartsWith("/") ? ApiUrl + address : address, token, content);
         }
     }
 }
