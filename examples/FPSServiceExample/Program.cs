@@ -69,6 +69,8 @@ namespace FPSServiceExample
             var service = FPSService.Instance;
             service.InitInterface(host, host, host, host, host);
             var config = args.Length > 0 ? File.ReadAllText(args[0]) : null;
+            // the host stores the whole config whenever the component saves it, for the next InitModule
+            FPSConfigManager.InGameSaveConfig += (s, json) => { if (args.Length > 0) File.WriteAllText(args[0], json); Console.WriteLine("  host: config saved"); };
             service.InitModule(config).Wait();
 
             Console.WriteLine("game caster enabled: " + FPSConfigManager.AllConfig.CommonConfig.IsEnableGamecast);

@@ -1,8 +1,8 @@
 // Stand-in for the in-game overlay's native library (FPSManager), which hooks games and draws the
 // overlay: a renderer, not rebuilt here. It records what it is told (hook state, hotkeys, path
 // filters, the notifications sent into the game) and calls the registered callback as the overlay
-// does: after a hook has started, the overlay reports "RIGInitlized"; Deliver sends any command the
-// overlay would send, as an AppletPipeData in native memory.
+// does: after a hook has started or the game caster is switched on, the overlay reports
+// "RIGInitlized"; Deliver sends any command the overlay would send, as an AppletPipeData in native memory.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -54,7 +54,7 @@ namespace FPSManagerNative
         {
             Hooked = true;
             GameCasterEnabled = enableGameCaster;
-            Task.Delay(100).ContinueWith(t => Deliver(JS_TO_CORTEX, 0, "RIGInitlized", ""));
+            ReportInitialized();
             return true;
         }
 
@@ -68,7 +68,14 @@ namespace FPSManagerNative
         public static bool EnableGameCaster(bool enable)
         {
             GameCasterEnabled = enable;
+            if (enable)
+                ReportInitialized();
             return true;
+        }
+
+        private static void ReportInitialized()
+        {
+            Task.Delay(100).ContinueWith(t => Deliver(JS_TO_CORTEX, 0, "RIGInitlized", ""));
         }
 
         public static int SetHotkey(string name, uint key, int ctrl, int alt, int shift)

@@ -1,7 +1,9 @@
 // Stand-in for the XSplit game caster COM library (XSplitGameCasterLib), the engine that captures,
 // encodes, records and streams games: not rebuilt here. The game caster is a bag of named
-// properties and objects, as the component uses it; the game source classes and the native hook
-// switch record what they are told. There are no games or devices on this machine to capture.
+// properties and objects, as the component uses it; setting streaming\enable or recording\enable
+// reports the output's events to the registered callback, and the encoder list names the
+// software encoders. The game source classes and the native hook switch record what they are told.
+// There are no games or devices on this machine to capture.
 using System;
 using System.Collections.Generic;
 using VHMediaCOMLib;
@@ -35,6 +37,12 @@ namespace XSplitGameCasterLib
         private readonly Dictionary<string, string> _properties = new Dictionary<string, string>();
         private readonly Dictionary<string, object> _objects = new Dictionary<string, object>();
 
+        public XSplitGameCaster()
+        {
+            // this machine has no hardware encoder: only the software ones
+            _properties["encoder-name-list-avail"] = "x264,openh264";
+        }
+
         public bool Initialized { get; private set; }
 
         public string Configuration
@@ -51,7 +59,39 @@ namespace XSplitGameCasterLib
         public string this[string name]
         {
             get { lock (_properties) return _properties.TryGetValue(name, out var value) ? value : ""; }
-            set { lock (_properties) _properties[name] = value; }
+            set
+            {
+                string old;
+                lock (_properties)
+                {
+                    old = this[name];
+                    _properties[name] = value;
+                }
+                if (old != value && (name == @"streaming\enable" || name == @"recording\enable"))
+                    ReportOutputChanged(name.StartsWith("streaming"), value == "1");
+            }
+        }
+
+        /// <summary>
+        /// Calls the registered callback, from a thread of its own, with the events of an output
+        /// that starts or stops: a stream is started and published at once, a recording started;
+        /// once neither runs, both are reported stopped.
+        /// </summary>
+        private void ReportOutputChanged(bool streaming, bool enabled)
+        {
+            var callback = get_Object("callback") as IXSplitGameCasterCB;
+            if (callback == null)
+                return;
+            string[] events;
+            if (enabled)
+                events = streaming ? new[] { "strmstarting", "strmstarted", "strmconnected", "strmpublished" } : new[] { "recstarted" };
+            else
+                events = this[@"streaming\enable"] == "1" || this[@"recording\enable"] == "1" ? new string[0] : new[] { "recstrmstopped" };
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                foreach (var name in events)
+                    callback.OnStreamEvent(name, name, "");
+            });
         }
 
         public object get_Object(string name)

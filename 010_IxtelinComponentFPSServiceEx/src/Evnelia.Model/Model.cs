@@ -186,10 +186,10 @@ namespace Ixtelin.Evnelia.Model.FPS
         Douyu,
         Pandatv,
         Facebook,
-        Lcs,
         Custom,
-        CustomRTMP,
         Youtube = YouTube,
+        Lcs = Azubu,
+        CustomRTMP = Custom,
     }
 
     public enum SharePlatform
@@ -237,9 +237,9 @@ namespace Ixtelin.Evnelia.Model.FPS
     {
         Stop,
         Starting,
-        Started,
         Established,
         Published,
+        Started = Starting,
     }
 
     public enum RecordingStatus

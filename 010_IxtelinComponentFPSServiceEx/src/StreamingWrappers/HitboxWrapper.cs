@@ -31,6 +31,13 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             return new NetworkResult<string>((string)answer.Result?["authToken"], answer.IsNetworkErr);
         }
 
+        /// <summary>The in-game login: the user name and password give the token, which is the code.</summary>
+        public new async Task<NetworkResult<Tuple<string, bool>>> GetAuthCodeAsync(StreamingLoginParameter parameter)
+        {
+            var token = await GetToken(new HitboxLoginParameter { login = parameter?.UserName, pass = parameter?.Password });
+            return new NetworkResult<Tuple<string, bool>>(Tuple.Create(token.Result, true), token.IsNetworkErr);
+        }
+
         public new Task<NetworkResult<object>> GetAccountInfoAsync(object token)
         {
             return Task.FromResult(new NetworkResult<object>(string.IsNullOrEmpty(token as string) ? null : token));

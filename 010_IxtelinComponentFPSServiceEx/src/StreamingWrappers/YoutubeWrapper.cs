@@ -69,7 +69,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
         {
             var url = parameter?.Url == null ? null : new Uri(parameter.Url);
             var done = url != null && url.GetLeftPart(UriPartial.Path).StartsWith(redirect);
-            return Task.FromResult(new NetworkResult<Tuple<string, bool>>(Tuple.Create(done ? url.GetQueryString()["code"] : null, done)));
+            return Task.FromResult(new NetworkResult<Tuple<string, bool>>(Tuple.Create(done ? HttpUtility.UrlDecode(url.GetQueryString()["code"]) : null, done)));
         }
 
         public new async Task<NetworkResult<object>> GetAccountInfoAsync(object code)
