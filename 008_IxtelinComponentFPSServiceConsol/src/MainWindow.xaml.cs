@@ -16,7 +16,6 @@ namespace Ixtelin.Component.FPSService.ConsoleViewer
     using System.IO;
     using System.Threading.Tasks;
     using System.Windows;
-    using System.Windows.Controls;
     using System.Windows.Interop;
     using Ixtelin.Component.FPSServiceEx;
     using Ixtelin.Component.FPSServiceEx.Models.ConsoleViewer;
