@@ -35,33 +35,68 @@ namespace Tests
             Assert.Equal(DetectResults.NotFound, diagnose.DetectDll("b.dll", "1.0", Md5(Dll)));
         }
 
-        static ComponentDownloadInfo Download(byte[] served, DownloadFileType type, string md5, string name = "a.dll")
+        // serves each request, on its own thread, with what `served` gives for the requested name
+        static string Serve(HttpListener http, Func<string, byte[]> served)
         {
-            InNewCurrentDirectory();
-            Directory.CreateDirectory(Path.Combine(Environment.CurrentDirectory, "lib"));
             var tcp = new TcpListener(IPAddress.Loopback, 0);
             tcp.Start();
             var port = ((IPEndPoint)tcp.LocalEndpoint).Port;
             tcp.Stop();
+            http.Prefixes.Add($"http://localhost:{port}/");
+            http.Start();
+            AsyncCallback next = null;
+            next = r =>
+            {
+                var ctx = http.EndGetContext(r);
+                http.BeginGetContext(next, null);
+                var body = served(ctx.Request.Url.AbsolutePath.TrimStart('/'));
+                ctx.Response.ContentLength64 = body.Length;
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            };
+            http.BeginGetContext(next, null);
+            return $"http://localhost:{port}/";
+        }
+
+        static ComponentDownloadInfo Download(byte[] served, DownloadFileType type, string md5, string name = "a.dll")
+        {
+            InNewCurrentDirectory();
+            Directory.CreateDirectory(Path.Combine(Environment.CurrentDirectory, "lib"));
             using (var http = new HttpListener())
             {
-                http.Prefixes.Add($"http://localhost:{port}/");
-                http.Start();
-                http.BeginGetContext(r =>
-                {
-                    var ctx = http.EndGetContext(r);
-                    ctx.Response.ContentLength64 = served.Length;
-                    ctx.Response.OutputStream.Write(served, 0, served.Length);
-                    ctx.Response.Close();
-                }, null);
-
+                var url = Serve(http, _ => served);
                 var diagnose = ComponentFactory.GetComponentsDiagnose();
                 ComponentDownloadInfo done = null;
                 var completed = new ManualResetEventSlim();
                 diagnose.DownloadCompleted += (s, info) => { done = info; completed.Set(); };
-                Assert.True(diagnose.DownloadDll(name, $"http://localhost:{port}/{name}", "lib", "1.0", md5, type));
+                Assert.True(diagnose.DownloadDll(name, url + name, "lib", "1.0", md5, type));
                 Assert.True(completed.Wait(TimeSpan.FromSeconds(30)));
                 return done;
+            }
+        }
+
+        [Fact]
+        public void DownloadDll_TwoAtOnce_TheFirstToFinishLeavesTheOtherItsTemporaryFolder()
+        {
+            InNewCurrentDirectory();
+            Directory.CreateDirectory(Path.Combine(Environment.CurrentDirectory, "lib"));
+            var aDone = new ManualResetEventSlim();
+            using (var http = new HttpListener())
+            {
+                // b.dll is sent only once a.dll has been moved into place
+                var url = Serve(http, name => { if (name == "b.dll") aDone.Wait(TimeSpan.FromSeconds(30)); return Dll; });
+                var diagnose = ComponentFactory.GetComponentsDiagnose();
+                ComponentDownloadInfo done = null;
+                var completed = new ManualResetEventSlim();
+                diagnose.DownloadProcessChanged += (s, info) => { foreach (var item in info.Downlist) if (item.Name == "a.dll" && item.Status == DownloadStatus.Completed) aDone.Set(); };
+                diagnose.DownloadCompleted += (s, info) => { done = info; completed.Set(); };
+                ComponentFactory.GetComponentsDiagnose().DownloadDll("w.dll", "", "lib", "1.0", ""); // the first call is slow
+                for (var ms = DateTime.Now.Millisecond; ms == DateTime.Now.Millisecond;) { } // both started in the same millisecond
+                diagnose.DownloadDll("a.dll", url + "a.dll", "lib", "1.0", Md5(Dll));
+                diagnose.DownloadDll("b.dll", url + "b.dll", "lib", "1.0", Md5(Dll));
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(30)));
+                Assert.Equal(DownloadStatus.Completed, done.Status);
+                Assert.Equal(Dll, File.ReadAllBytes(Path.Combine(Environment.CurrentDirectory, "lib", "b.dll")));
             }
         }
 

@@ -66,7 +66,7 @@ namespace ComponentsDiagnoser
                 }
                 else
                 {
-                    dicDownList.Remove(name);
+                    lock (dicDownList) dicDownList.Remove(name);
                 }
             }
 
@@ -87,7 +87,7 @@ namespace ComponentsDiagnoser
             downItem.Version = version;
             downItem.Status = DownloadStatus.Downloading;
             downItem.Type = fileType;
-            downItem.TmpDesPath = System.Environment.CurrentDirectory + "\\" + DateTime.Now.Millisecond + "tmp\\" + name;
+            downItem.TmpDesPath = System.Environment.CurrentDirectory + "\\" + Guid.NewGuid().ToString("N") + "tmp\\" + name;
 
             if (fileType != DownloadFileType.Normal)
             {
@@ -105,7 +105,7 @@ namespace ComponentsDiagnoser
 
             Directory.CreateDirectory(new FileInfo(downItem.TmpDesPath).DirectoryName);
 
-            dicDownList.Add(name, downItem);
+            lock (dicDownList) dicDownList.Add(name, downItem);
 
             Task.Factory.StartNew(DownloadFile, downItem);
 
@@ -325,11 +325,11 @@ namespace ComponentsDiagnoser
 
         private void UnBz2File(ComponentDownloadItemInfo item)
         {
-            FileStream fin = new FileStream(item.TmpDesPath, FileMode.Open);
-            FileStream fout = new FileStream(dicDownList[item.Name].TmpDesPath + ".dll", FileMode.OpenOrCreate);
-            ZipHelper.Bz2Decompress(fin, fout);
-            fin.Close();
-            fout.Close();
+            using (FileStream fin = new FileStream(item.TmpDesPath, FileMode.Open))
+            using (FileStream fout = new FileStream(dicDownList[item.Name].TmpDesPath + ".dll", FileMode.OpenOrCreate))
+            {
+                ZipHelper.Bz2Decompress(fin, fout);
+            }
             dicDownList[item.Name].TmpDesPath = dicDownList[item.Name].TmpDesPath + ".dll";
         }
 

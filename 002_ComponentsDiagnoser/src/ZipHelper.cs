@@ -71,11 +71,12 @@ namespace ComponentsDiagnoser
         public static bool DecryptDES(string inFile, string outFile, string encryptKey,string keys)
         {
             var iv = System.Text.Encoding.UTF8.GetBytes(keys);
+            FileStream fin = null, fout = null;
             try
             {
                 byte[] rgbKey = System.Text.Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
-                FileStream fin = new FileStream(inFile, FileMode.Open, FileAccess.Read);
-                FileStream fout = new FileStream(outFile, FileMode.OpenOrCreate, FileAccess.Write);
+                fin = new FileStream(inFile, FileMode.Open, FileAccess.Read);
+                fout = new FileStream(outFile, FileMode.OpenOrCreate, FileAccess.Write);
                 fout.SetLength(0);
                 //Create variables to help with read and write.
                 byte[] bin = new byte[100]; //This is intermediate storage for the encryption.
@@ -100,6 +101,11 @@ namespace ComponentsDiagnoser
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                fin?.Close();
+                fout?.Close();
             }
         }
 
