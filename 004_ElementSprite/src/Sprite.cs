@@ -282,11 +282,11 @@ namespace ElementSprite
             {
                 foreach (var stage in script.Stages)
                 {
-                    // A false result ends this pass through the stages early; the repeat rules
-                    // below still decide whether another pass starts.
+                    // A false result (the script was stopped or a newer one took over) ends the
+                    // script; no further pass starts.
                     if (!await _scriptStageExecutor.ExecuteAsync(stage, timestamp))
                     {
-                        break;
+                        return;
                     }
                 }
 
