@@ -42,6 +42,9 @@ namespace Tests
             Assert.Contains(@"""ScreenshotHotkey"":""80,1,0,1""", loaded);
             Assert.Contains(@"""StreamingTitles"":{}", loaded);
 
+            var noHotkeysNorCapture = InitModule(@"{""FPSConfig"":{""IsShowFPS"":false}}");
+            Assert.Contains(@"""ScreenshotHotkey"":""67,1,0,1""", noHotkeysNorCapture);
+
             var fallback = InitModule("{not json");
             Assert.Contains(@"""IsShowFPS"":true", fallback);
             Assert.Contains(@"""ScreenshotHotkey"":""67,1,0,1""", fallback);
@@ -86,6 +89,13 @@ namespace Tests
                 Assert.Equal("hb-token", hitbox.GetAccountInfoAsync(code.Item1).Result.Result);
                 Assert.Null(hitbox.GetAuthCodeAsync(new StreamingLoginParameter { UserName = "streamer", Password = "wrong" }).Result.Result.Item1);
             }
+        }
+
+        [Fact]
+        public void TwitchLogin_TakesTheCodeOutOfTheRedirect()
+        {
+            var code = Wrapper("TwitchWrapper").GetAuthCodeAsync(new StreamingLoginParameter { Url = "http://www.vendor.example/?code=abc&scope=x&state=y" }).Result.Result;
+            Assert.Equal(Tuple.Create("abc", true), code);
         }
 
         [Fact]

@@ -230,6 +230,7 @@ namespace Ixtelin.Component.FPSServiceEx
             AllConfig.CaptureConfig.ScreenshotConfig.SaveDirectory = Path.Combine(savePath, "Screenshots");
             AllConfig.CaptureConfig.VideoCaptureConfig.VideoSaveDirectory = Path.Combine(savePath, "Videos");
             NotifyVideoCaptureConfigChanged(notifyJs, notifyCortex);
+            NotifyScreenshotConfigChanged(notifyJs, notifyCortex);
         }
         internal static void SetVideoCaptureHotKey(string key, bool notifyJs = true, bool notifyCortex = true)
         {
@@ -359,6 +360,7 @@ namespace Ixtelin.Component.FPSServiceEx
                 return;
             AllConfig.ShortcutKeyConfig.ShowHideBRBHotkey = keyString;
             NotifyCaptureConfigChanged(notifyJs, notifyCortex);
+            NotifyShortcutKeyConfigChanged(notifyJs, notifyCortex);
         }
         internal static void SetShowHideWebcamHotkey(string keyString, bool notifyJs = true, bool notifyCortex = true)
         {
@@ -872,7 +874,9 @@ namespace Ixtelin.Component.FPSServiceEx
                 if (AllConfig.WebcamConfig == null)
                     AllConfig.WebcamConfig = new WebcamConfig();
                 if (AllConfig.CaptureConfig == null)
-                    AllConfig.CaptureConfig = new CaptureConfig();
+                    AllConfig.CaptureConfig = CreateDefaultConfig().CaptureConfig;
+                if (AllConfig.ShortcutKeyConfig == null)
+                    AllConfig.ShortcutKeyConfig = CreateDefaultHotkeyConfig();
                 if (AllConfig.CommonConfig == null)
                     AllConfig.CommonConfig = new CommonConfig();
                 if (AllConfig.FPSConfig == null)

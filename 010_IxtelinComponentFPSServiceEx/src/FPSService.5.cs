@@ -316,7 +316,7 @@ namespace Ixtelin.Component.FPSServiceEx
         public async Task SetStreamingTimeoutAsync(int timeoutMilliSeconds, bool notifyJs = true, bool notifyCortex = true)
         {
             var wrapper = GetStreamingWrapper(StreamingPlatform.Twitch) as TwitchWrapper;
-            wrapper.SetStreamingTimeoutAsync(timeoutMilliSeconds);
+            await wrapper.SetStreamingTimeoutAsync(timeoutMilliSeconds);
             await FPSConfigManager.SetStreamingTimeoutAsync(timeoutMilliSeconds, notifyJs, notifyCortex);
         }
 

@@ -131,10 +131,11 @@ namespace Ixtelin.Component.FPSServiceEx
             bool isInstalled = false;
 
             Microsoft.Win32.RegistryKey key = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
+            Microsoft.Win32.RegistryKey registryKey = null;
 
             try
             {
-                Microsoft.Win32.RegistryKey registryKey = key.OpenSubKey("SOFTWARE\\Intel\\RSSDK\\v10\\Components\\personify", true);
+                registryKey = key.OpenSubKey("SOFTWARE\\Intel\\RSSDK\\v10\\Components\\personify", false);
                 if (registryKey == null)
                 {
                     return false;
@@ -158,6 +159,7 @@ namespace Ixtelin.Component.FPSServiceEx
             catch { }
             finally
             {
+                registryKey?.Dispose();
                 key.Dispose();
             }
 

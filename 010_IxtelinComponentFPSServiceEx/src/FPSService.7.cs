@@ -460,6 +460,7 @@ namespace Ixtelin.Component.FPSServiceEx
 
             if (string.IsNullOrEmpty(inputType)) { Debug.WriteLine("OpenConsoleViewer1"); return; }
 
+            var isOpening = false;
             try
             {
                 var existProcess = System.Diagnostics.Process.GetProcessesByName(gameCasterViewerExe);
@@ -488,7 +489,7 @@ namespace Ixtelin.Component.FPSServiceEx
 
                 System.Windows.Application.Current.MainWindow.Cursor = System.Windows.Input.Cursors.AppStarting;
 
-                IsOpeningConsoleWindow = true;
+                IsOpeningConsoleWindow = isOpening = true;
 
                 var boxes = await GetVideoCards();
 
@@ -516,6 +517,7 @@ namespace Ixtelin.Component.FPSServiceEx
                     proc.Start();
 
                     XSplitGameCasterEx.Instance.ConsoleViewPid = proc.Id;
+                    proc.Dispose();
                 });
 
                 Debug.WriteLine("OpenConsoleViewer4");
@@ -526,8 +528,11 @@ namespace Ixtelin.Component.FPSServiceEx
             }
             finally
             {
-                this.IsOpeningConsoleWindow = false;
-                System.Windows.Application.Current.MainWindow.Cursor = System.Windows.Input.Cursors.Arrow;
+                if (isOpening)
+                {
+                    this.IsOpeningConsoleWindow = false;
+                    System.Windows.Application.Current.MainWindow.Cursor = System.Windows.Input.Cursors.Arrow;
+                }
             }
         }
 

@@ -118,8 +118,10 @@ namespace Ixtelin.Component.FPSServiceEx
                         }
                         else
                         {
+                            var parentObj = currentObj;
                             currentObj = value;
                             value = GetObjectInfo(value, deep + 1);
+                            currentObj = parentObj;
                         }
                     }
 

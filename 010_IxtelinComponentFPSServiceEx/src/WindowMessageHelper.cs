@@ -77,7 +77,7 @@ namespace Ixtelin.Component.FPSServiceEx
                             Type = arrMsg[0],
                             DataInfo = arrMsg.Length > 1 ? arrMsg[1] : null,
                         };
-                        data.DataInfo = Uri.UnescapeDataString(data.DataInfo);
+                        if (data.DataInfo != null) data.DataInfo = Uri.UnescapeDataString(data.DataInfo);
                         RaiseMessageReceived(data);
                     }
                 }
@@ -107,6 +107,7 @@ namespace Ixtelin.Component.FPSServiceEx
             return Task.Run(() =>
             {
                 string jsd = JsonHelper.JsonSerialize(data);
+                jsd = Uri.EscapeDataString(jsd);
                 string msg = string.Format("{0}{1}{2}", type, constSeparator, jsd);
 
                 SendMessage(windowName, msg);
@@ -133,6 +134,7 @@ namespace Ixtelin.Component.FPSServiceEx
             return Task.Run(() =>
             {
                 var jsd = JsonHelper.JsonSerialize(data);
+                jsd = Uri.EscapeDataString(jsd);
                 string msg = string.Format("{0}{1}{2}", type, constSeparator, jsd);
 
                 SendMessage(hwnd, msg);

@@ -872,16 +872,22 @@ namespace Ixtelin.Component.FPSServiceEx
                 return false;
             }
             isStreamStoping = true;
-            await SetGamecasterProperty("streaming\\enable", "0");
-
-            Debug.WriteLine("StopStreamingAsync");
-            if (_delay > 0)
+            try
             {
                 await SetGamecasterProperty("streaming\\enable", "0");
-                Debug.WriteLine("StopStreamingAsync1");
+
+                Debug.WriteLine("StopStreamingAsync");
+                if (_delay > 0)
+                {
+                    await SetGamecasterProperty("streaming\\enable", "0");
+                    Debug.WriteLine("StopStreamingAsync1");
+                }
+                IsStreaming = false;
             }
-            IsStreaming = false;
-            isStreamStoping = false;
+            finally
+            {
+                isStreamStoping = false;
+            }
             _customId = null;
             return true;
         }
@@ -993,14 +999,14 @@ namespace Ixtelin.Component.FPSServiceEx
                     2, 0, 0, xbocc, uniqueId);
                 lastSnapshotRequestTick = NativeWrapper.Kernel32.GetTickCount();
                 mreSnapshot.Reset();
-                mreSnapshot.WaitOne(10000);
+                var captured = mreSnapshot.WaitOne(10000);
                 xbocc.FrameCB -= cbHandle;
                 DisconnectSnapshotAsync();
                 lastSnapshotRequestTick = 0;
                 if (call != null)
                     call();
                 isCapturing = false;
-                return CaptureResult.Sucess;
+                return captured ? CaptureResult.Sucess : CaptureResult.Error;
             }
             catch (Exception ex)
             {

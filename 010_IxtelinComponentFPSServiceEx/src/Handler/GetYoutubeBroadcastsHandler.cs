@@ -24,6 +24,7 @@ namespace Ixtelin.Component.FPSServiceEx.Handler
         protected override async Task<HandleResult> DoExecuteAsync(int pid, string json)
         {
             var account = FPSConfigManager.GetSelectedStreamingAccount();
+            if (account == null) return new HandleResult(false, null);
             var youtubeWrapper = FPSService.Instance.GetStreamingWrapper(StreamingPlatform.Youtube) as YoutubeWrapper;
             NetworkResult<string> netResult = await youtubeWrapper.SetAccountInfoAsync(account.Info);
             if (netResult.Result == null && netResult.IsNetworkErr)

@@ -27,10 +27,10 @@ namespace Ixtelin.Component.FPSServiceEx.Handler
                 {
                     case ActionType.Record:
                         FPSService.Instance.SetRecordingAutomaticSetting(parameter.IsAutomatic, true, true);
-                        break;
+                        return new HandleResult(true, null);
                     case ActionType.Stream:
                         FPSService.Instance.SetStreamingAutomaticSetting(parameter.IsAutomatic, true, true);
-                        break;
+                        return new HandleResult(true, null);
                 }
                 return new HandleResult(false, null);
             });

@@ -29,8 +29,8 @@ namespace Ixtelin.Component.FPSServiceEx.Handler
 
             var streamingWrapper = FPSService.Instance.GetSelectedAccountStreamingWrapper();
             var streamingCommonAccount = FPSConfigManager.GetSelectedStreamingAccount();
-            if (streamingCommonAccount != null && (streamingCommonAccount.Platform == StreamingPlatform.Facebook || streamingCommonAccount.Platform == StreamingPlatform.CustomRTMP))
-                userName = streamingCommonAccount.Name;
+            userName = streamingCommonAccount != null && (streamingCommonAccount.Platform == StreamingPlatform.Facebook || streamingCommonAccount.Platform == StreamingPlatform.CustomRTMP)
+                ? streamingCommonAccount.Name : null;
 
             if (isAvailable)
             {

@@ -19,7 +19,7 @@ namespace Ixtelin.Component.FPSServiceEx.Handler
         {
             if (!bool.TryParse(json, out bool isShow)) return new HandleResult(false, null);
             await FPSService.Instance.SetIsShowBRBAsync(isShow, false, true);
-            return new HandleResult(isShow, null);
+            return new HandleResult(true, null);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                 if (azubuInfo.IsNetworkErr) return StartStreamingResult.NetworkError;
                 return StartStreamingResult.AccountExpired;
             }
-            SetStreamingInfo((AzubuInfo)azubuInfo.Result);
+            await SetStreamingInfo((AzubuInfo)azubuInfo.Result);
             ShareLink = string.Format("http://www.azubu.tv/{0}", ((AzubuInfo)azubuInfo.Result).ChannelName);
 
             Models.VideoCaptureConfig videoConfig = FPSConfigManager.AllConfig.CaptureConfig.VideoCaptureConfig;
@@ -90,13 +90,13 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                     info.StreamName = streamName;
                     info.ChannelName = channelName;
 
-                    cacheChannel = new StreamingChannel() { Name = channelName };
-
                     if (string.IsNullOrEmpty(streamUrl) &&
                         string.IsNullOrEmpty(streamName) &&
                         string.IsNullOrEmpty(channelName) &&
                         responseContent != null && responseContent.ToLower().Contains("access denied"))
-                        return new NetworkResult<object>(null, true);
+                        return new NetworkResult<object>(null, false);
+
+                    cacheChannel = new StreamingChannel() { Name = channelName };
 
                     return new NetworkResult<object>(info, false);
                 }
@@ -112,7 +112,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             });
         }
 
-        internal async void SetStreamingInfo(AzubuInfo info)
+        internal async Task SetStreamingInfo(AzubuInfo info)
         {
             if (info == null) return;
 

@@ -161,7 +161,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             if (accountInfo == null)
                 return Evnelia.Model.FPS.StartStreamingResult.SomeParamsAreWrong;
 
-            this.SetStreamingInfo(accountInfo);
+            await this.SetStreamingInfo(accountInfo);
             ShareLink = accountInfo.ShareURL;
 
             var c = FPSConfigManager.AllConfig.CaptureConfig.VideoCaptureConfig;
@@ -174,7 +174,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                 return Evnelia.Model.FPS.StartStreamingResult.UnkownError;
         }
 
-        internal async void SetStreamingInfo(CustomRTMPParameter info)
+        internal async Task SetStreamingInfo(CustomRTMPParameter info)
         {
             if (info == null)
                 return;

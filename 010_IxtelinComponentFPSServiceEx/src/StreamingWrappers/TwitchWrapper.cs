@@ -194,13 +194,11 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                     return StartStreamingResult.NormalError;
                 if (cacheChannel == null)
                     return StartStreamingResult.GetChannelError;
-                // Both this call and SetStreamingTimeoutAsync are async void, so they return
-                // before their property writes finish.
-                SetStreamingToken(_info?.Token);
+                await SetStreamingToken(_info?.Token);
                 await SetDelay(this.Delay);
                 // 2000 * 30 is 60000 ms, the same value SetStreamingTimeoutAsync would raise
                 // anything lower to.
-                SetStreamingTimeoutAsync(2000 * 30);
+                await SetStreamingTimeoutAsync(2000 * 30);
                 var videoConfig = FPSConfigManager.AllConfig.CaptureConfig.VideoCaptureConfig;
                 bool startOk = await XSplitGameCasterEx.Instance.StartStreaming(handle, videoConfig.VideoSaveDirectory);
                 if (startOk)
@@ -226,7 +224,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
         /// Writes the four Gamecaster properties that select this service and its credentials;
         /// Deauthorize blanks the same four keys.
         /// </summary>
-        internal async void SetStreamingToken(string authToken)
+        internal async Task SetStreamingToken(string authToken)
         {
             await XSplitGameCasterEx.Instance.SetGamecasterProperty("streaming\\service-name", serviceName);
             await XSplitGameCasterEx.Instance.SetGamecasterProperty("streaming\\twitch\\client-id", twitchClientId);
@@ -396,7 +394,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                 // Without an '&' there is no match, and the host check decides instead.
                 if (url.PathAndQuery != null && url.PathAndQuery.StartsWith("/?code=") && url.PathAndQuery.Contains("code="))
                 {
-                    Regex reg = new Regex(@"code=(.*)&");
+                    Regex reg = new Regex(@"code=([^&]*)&");
                     var ms = reg.Matches(url.PathAndQuery);
                     if (ms != null && ms.Count > 0)
                     {
@@ -430,7 +428,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                 Uri url = new Uri(parameter.Url);
                 if (url.PathAndQuery != null && url.PathAndQuery.StartsWith("/?code=") && url.PathAndQuery.Contains("code="))
                 {
-                    Regex reg = new Regex(@"code=(.*)&");
+                    Regex reg = new Regex(@"code=([^&]*)&");
                     var ms = reg.Matches(url.PathAndQuery);
                     if (ms != null && ms.Count > 0)
                     {
@@ -462,7 +460,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             return uri;
         }
 
-        public async void SetStreamingTimeoutAsync(int milliseconds)
+        public async Task SetStreamingTimeoutAsync(int milliseconds)
         {
             // Sets a floor: 60000 or less becomes 60000. For example, 30000 is sent as 60000 and
             // 90000 is sent unchanged.
