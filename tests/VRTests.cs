@@ -47,6 +47,10 @@ namespace Tests
                 client.PostCommentAsync(review.ID, "Agreed.").Wait();
                 Assert.Equal("Agreed.", client.GetCommentsAsync(0, 10, review.ID).Result.Comments.Single().Content);
                 Assert.Equal(1, client.GetUserReviewAsync(2).Result.CommentsCount);
+                // longer than one escaping piece, with an emoji across the pieces' border
+                var longComment = new string('a', 32765) + "\U0001F600!";
+                client.PostCommentAsync(review.ID, longComment).Wait();
+                Assert.Contains(client.GetCommentsAsync(0, 10, review.ID).Result.Comments, c => c.Content == longComment);
                 Assert.Equal(3, client.GetProductAsync(2).Result.Rating.Score);
             }
         }

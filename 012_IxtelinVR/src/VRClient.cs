@@ -518,7 +518,10 @@ namespace Ixtelin.VR {
                 sb2.Append(hmacParams);
             }
 
-            var authorization = _hmacsha256.ComputeHash(Encoding.UTF8.GetBytes(sb2.ToString()));
+            byte[] authorization;
+            lock (_hmacsha256) {
+                authorization = _hmacsha256.ComputeHash(Encoding.UTF8.GetBytes(sb2.ToString()));
+            }
 
             var sb3 = new StringBuilder();
             foreach (var b in authorization) {

@@ -67,6 +67,8 @@ namespace Ixtelin.VR.Commons
             while (index < @this.Length)
             {
                 var length = Math.Min(@this.Length - index, 32766);
+                if (index + length < @this.Length && char.IsHighSurrogate(@this[index + length - 1]))
+                    length--;
                 var subString = @this.Substring(index, length);
 
                 sb.Append(Uri.EscapeDataString(subString));
