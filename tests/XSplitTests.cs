@@ -37,6 +37,7 @@ namespace Tests
                 Assert.Contains("client_id=app-client&redirect_uri=http://x/done", Call("GetOAuthUri", "client_id", Client, "redirect_uri", "http://x/done")["uri"]);
                 Assert.NotEqual("", Call("GetOAuthInfo", "client_id", Client, "client_secret", Secret, "code", "auth-code-1001", "redirect_uri", "http://x")["access_token"]);
                 Assert.NotEqual("", Token());
+                Assert.NotEqual("", Call("GetOAuthInfo2", "client_id", Client, "client_secret", Secret, "username", "fan2", "password", "fan2 & pass+1%")["access_token"]);
                 var refused = Assert.Throws<TargetInvocationException>(() =>
                     Call("GetOAuthInfo2", "client_id", Client, "client_secret", Secret, "username", "streamer", "password", "wrong"));
                 Assert.IsType<System.Net.WebException>(refused.InnerException);
@@ -68,6 +69,8 @@ namespace Tests
                 var channel = Call("GetChannel", "client_id", Client, "access_token", token);
                 Assert.Equal("Raid night", channel["status"]);
                 Assert.Equal("Dota 2", channel["game"]);
+                Call("UpdateChannel", "client_id", Client, "access_token", token, "channel_name", "streamer", "game", "Tom & Jerry +100%");
+                Assert.Equal("Tom & Jerry +100%", Call("GetChannel", "client_id", Client, "access_token", token)["game"]);
                 Assert.Equal("live_1001_d4c3b2a1", channel["stream_key"]);
                 Assert.Equal("42", Call("GetViewerCount", "client_id", Client, "channel_name", "streamer")["viewers"]);
                 Assert.Equal("NoContent", Call("StartCommercial", "client_id", Client, "access_token", token, "channel_name", "streamer")["responseCode"]);

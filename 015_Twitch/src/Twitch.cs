@@ -177,8 +177,8 @@ namespace Twitch
             // Request OAuth token
             string result = "client_id=" + clientId +
                 "&client_secret=" + clientSecret + 
-                "&username=" + username +
-                "&password=" + password + 
+                "&username=" + Uri.EscapeDataString(username) +
+                "&password=" + Uri.EscapeDataString(password) + 
                 "&scope=" + scope + "&grant_type=password";
 
             byte[] resultData = Encoding.UTF8.GetBytes(result);
@@ -419,32 +419,32 @@ namespace Twitch
                 return GenericErrors.S_INVALIDARG;
             }
 
-            string status = pParams["status"];
-            string game = pParams["game"];
-            string delay = pParams["delay"];
+            string status = pParams.TryGetProperty("status");
+            string game = pParams.TryGetProperty("game");
+            string delay = pParams.TryGetProperty("delay");
 
             //no need to reject empty parameters here, we simply collect those that were passed
 
             string postData = "";
-            if (status != string.Empty)
+            if (!string.IsNullOrEmpty(status))
             {
-                postData += "channel[status]=" + status;
+                postData += "channel[status]=" + Uri.EscapeDataString(status);
             }
 
-            if (game != string.Empty)
+            if (!string.IsNullOrEmpty(game))
             {
                 if (postData != string.Empty)
                     postData += "&";
 
-                postData += "channel[game]=" + game;
+                postData += "channel[game]=" + Uri.EscapeDataString(game);
             }
 
-            if (delay != string.Empty)
+            if (!string.IsNullOrEmpty(delay))
             {
                 if (postData != string.Empty)
                     postData += "&";
 
-                postData += "channel[delay]=" + delay;
+                postData += "channel[delay]=" + Uri.EscapeDataString(delay);
             }
 
             byte[] resultData = Encoding.UTF8.GetBytes(postData);
@@ -1006,7 +1006,7 @@ namespace Twitch
                 {
                     roomsCount++;
 
-                    pResults["room-irc_channe" + roomsCount] = rooms[i]["room"]["irc_channe"].ToString();
+                    pResults["room-irc_channe" + roomsCount] = rooms[i]["room"]["irc_channel"].ToString();
                     pResults["room-owner_id" + roomsCount] = rooms[i]["room"]["owner_id"].ToString();
                     pResults["room-display_name" + roomsCount] = rooms[i]["room"]["display_name"].ToString();
                     var servers = rooms[i]["room"]["servers"].ToArray();

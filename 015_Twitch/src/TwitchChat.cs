@@ -143,6 +143,7 @@ namespace Twitch
                     catch (Exception e)
                     {
                         Callback.OnConnEvent("connect", "error: " + e.Message, client.ServerAddress);
+                        Connecting = false;
                     }
                 }
                 else
@@ -169,6 +170,8 @@ namespace Twitch
                         }
                     }
                     i++;
+                    if (i >= (GroupChat ? groupsArray.Length : addressArray.Length))
+                        Connecting = false;
                 }
             }
         }

@@ -17,7 +17,7 @@ namespace Stubs
         public const string ClientId = "app-client", ClientSecret = "app-secret";
 
         private readonly int _port;
-        private readonly Dictionary<string, string> _passwords = new Dictionary<string, string> { { "streamer", "secret" }, { "fan1", "fan1pass" }, { "fan2", "fan2pass" } };
+        private readonly Dictionary<string, string> _passwords = new Dictionary<string, string> { { "streamer", "secret" }, { "fan1", "fan1pass" }, { "fan2", "fan2 & pass+1%" } };
         private readonly Dictionary<string, string> _codes = new Dictionary<string, string> { { "auth-code-1001", "streamer" } };
         private readonly Dictionary<string, string> _tokens = new Dictionary<string, string>();
         private readonly JArray _users = JArray.Parse(@"[
@@ -176,7 +176,7 @@ namespace Stubs
                 {
                     ["room"] = new JObject
                     {
-                        ["irc_channe"] = "#" + name, ["owner_id"] = _users.First(u => (string)u["name"] == name)["_id"],
+                        ["irc_channel"] = "#" + name, ["owner_id"] = _users.First(u => (string)u["name"] == name)["_id"],
                         ["display_name"] = channel["name"], ["servers"] = new JArray("localhost:6667")
                     },
                     ["is_owner"] = name == user, ["is_mod"] = name == user, ["is_confirmed"] = true, ["is_banned"] = false,
