@@ -25,6 +25,8 @@ namespace Tests
                 Assert.Equal("1", result.Data.streaming_id);
                 Assert.Equal("rtsp", result.Data.protocl);
                 Assert.Equal("Raid", server.Streams[0]["streaming_title"]);
+                new IxtelinTVService("token", TVServerUrl, "client").CreateStream("Rock & Roll", "rpg+mmo", "Guild night").Wait();
+                Assert.Equal("Rock & Roll/rpg+mmo", server.Streams[1]["streaming_title"] + "/" + server.Streams[1]["tag"]);
             }
         }
 

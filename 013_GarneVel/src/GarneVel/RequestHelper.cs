@@ -93,7 +93,7 @@ namespace GarneVel
               
                 builder.Append(item.Key);
                 builder.Append("=");
-                builder.Append(item.Value);
+                builder.Append(Uri.EscapeDataString(item.Value ?? string.Empty));
                 builder.Append("&");
             }
             builder = builder.Remove(builder.Length - 1, 1);
