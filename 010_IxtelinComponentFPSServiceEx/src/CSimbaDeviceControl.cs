@@ -176,10 +176,9 @@ namespace Ixtelin.Component.FPSServiceEx
         }
 
         /// <summary>
-        /// These fields start at the enum's default value and 0. A first call with that default
-        /// status and waitTime 0 is therefore dropped by the check below.
+        /// The last status queued, none before the first call, and its wait time.
         /// </summary>
-        LED_STATUS lastLEDStatus;
+        LED_STATUS? lastLEDStatus;
         int lastWaitTim = 0;
 
         /// <summary>

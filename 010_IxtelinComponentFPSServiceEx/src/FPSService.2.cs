@@ -126,7 +126,7 @@ namespace Ixtelin.Component.FPSServiceEx
             }
             catch (Exception e)
             {
-                Debug.Assert(true, e.Message);
+                Debug.Assert(false, e.Message);
                 PrintLog("FPSCallback Exception" + e.Message);
             }
         }

@@ -145,6 +145,7 @@ namespace Ixtelin.Component.FPSServiceEx
                             if (shareResult.HasValue && !shareResult.Value)
                             {
                                 var url = await GetSharePlatformLoginUrlAsync(item.Platform);
+                                return new Tuple<bool, Uri>(false, url);
                             }
                         }
                         else
@@ -178,6 +179,7 @@ namespace Ixtelin.Component.FPSServiceEx
                                 if (!result)
                                 {
                                     var url = await GetSharePlatformLoginUrlAsync(item.Platform);
+                                    return new Tuple<bool, Uri>(false, url);
                                 }
                             }
                         }
@@ -424,6 +426,7 @@ namespace Ixtelin.Component.FPSServiceEx
                     p.StartInfo.CreateNoWindow = true;
                     p.Start();
                     p.WaitForExit(10000);
+                    p.Dispose();
 
                     speakers = await this.GetSpeakerAsync();
                     spk = speakers.FirstOrDefault(m => m.Name.ToLower().Contains(@"ixtelin  stream  audio  renderer"));

@@ -498,6 +498,7 @@ namespace Ixtelin.Component.FPSServiceEx {
                                 break;
                             }
                         }
+                        if (gameProcess != null) break;
                     }
                     if (gameProcess != null) {
                         if ("add" == gameProcess.Type) {//add

@@ -157,6 +157,7 @@ namespace Ixtelin.Component.FPSServiceEx
             if (currProcess.FirstOrDefault() == null) return;
 
             IntPtr hwnd = currProcess.FirstOrDefault().MainWindowHandle;
+            foreach (var process in currProcess) process.Dispose();
             SendMessage(hwnd, strMsg);
         }
 

@@ -94,6 +94,7 @@ namespace Ixtelin.Component.FPSServiceEx
         }
 
         private bool isCapturing = false;
+        private readonly object capturingLocker = new object();
         private string _customId = null;
         const string constAutomatic = "automatic";
         const string uniqueId = "{3744D37F-8E3D-4371-99AE-A6C743D6DDDB}";
@@ -495,13 +496,13 @@ namespace Ixtelin.Component.FPSServiceEx
             var position = "0.64,0.79,1,1";
             if (waterPosition != null)
                 position = string.Format("{0},{1},{2},{3}", waterPosition.StartX, waterPosition.StartY, waterPosition.EndX, waterPosition.EndY);
-            string xml = string.Format(format, waterMarkImagePath, position);
+            string xml = string.Format(format, System.Security.SecurityElement.Escape(waterMarkImagePath), position);
             await SetGamecasterProperty("game\\ingame", xml);
         }
         public async Task SetBRBAsync(string imagePath)
         {
             string format = "<nogame>\r\n   <item file=\"{0}\" config=\"\" pos=\"0,0,1,1\" visible=\"1\" keep-aspect=\"1\"  />\r\n</nogame>";
-            string xml = string.Format(format, imagePath);
+            string xml = string.Format(format, System.Security.SecurityElement.Escape(imagePath));
             await SetGamecasterProperty("game\\nogame", xml);
         }
         public async Task ShowHideBRB(bool isShow)
@@ -941,12 +942,15 @@ namespace Ixtelin.Component.FPSServiceEx
                 Debug.WriteLine("CaptureImage Error handle==null");
                 return CaptureResult.Exception;
             }
-            if (isCapturing)
+            lock (capturingLocker)
             {
-                Debug.WriteLine("CaptureImage isCapturing");
-                return CaptureResult.Capturing;
+                if (isCapturing)
+                {
+                    Debug.WriteLine("CaptureImage isCapturing");
+                    return CaptureResult.Capturing;
+                }
+                isCapturing = true;
             }
-            isCapturing = true;
 
             try
             {
@@ -1333,7 +1337,7 @@ namespace Ixtelin.Component.FPSServiceEx
                 return null;
 
             var result = temp.Where(m => m.Key.ToUpperInvariant().Contains("VID_1532&PID_0D00")).ToList();
-            result = temp.Where(m => m.Value != null && m.Value.ToLower().Contains("ixtelin")).ToList();
+            result = result.Where(m => m.Value != null && m.Value.ToLower().Contains("ixtelin")).ToList();
 
             if (result.Count > 0)
             {

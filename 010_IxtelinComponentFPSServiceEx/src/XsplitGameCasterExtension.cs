@@ -70,7 +70,7 @@ namespace Ixtelin.Component.FPSServiceEx
 					strs[item] = str;
 					if (i == length - 1 && query[i] == '&')
 					{
-						strs[item] = string.Empty;
+						strs.Add(null, string.Empty);
 					}
 				}
 			}

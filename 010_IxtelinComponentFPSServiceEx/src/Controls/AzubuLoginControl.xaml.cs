@@ -61,10 +61,17 @@ namespace Ixtelin.Component.FPSServiceEx.Controls
                     window.Closing += window_Closing;
                     window.Show();
                     var wndHandle = new System.Windows.Interop.WindowInteropHelper(window).Handle;
+                    isOpenedDebugWindow = true;
                     // The handle is read after Show, so the window already has a native handle,
                     // and it is sent as a decimal string.
-                    await XSplitGameCasterEx.Instance.SetGamecasterProperty("custom\\broadcaster-debug-wnd", wndHandle.ToString());
-                    isOpenedDebugWindow = true;
+                    try
+                    {
+                        await XSplitGameCasterEx.Instance.SetGamecasterProperty("custom\\broadcaster-debug-wnd", wndHandle.ToString());
+                    }
+                    catch (Exception ex)
+                    {
+                        FPSService.Instance.PrintLog("broadcaster-debug-wnd Ex:" + ex);
+                    }
                 }
 
                 handle?.Invoke(this, new EventArgs());

@@ -25,27 +25,33 @@ namespace Ixtelin.Component.FPSServiceEx.Handler
             string gameName = FPSService.Instance.RemoveInvalidChars(xsplitGame.wndname);
             screenshotConfig = FPSConfigManager.AllConfig.CaptureConfig.ScreenshotConfig;
             string savePath = Path.Combine(screenshotConfig.SaveDirectory, gameName, string.Format("{0}.{1}", DateTime.Now.ToString("yyyy-MM-dd_HHmmssFFF", System.Globalization.CultureInfo.InvariantCulture), screenshotConfig.ImageType.ToString()));
-            await CroppedImageAsync(region, savePath);
-            return new HandleResult(true, null);
+            var isOk = await CroppedImageAsync(region, savePath);
+            return new HandleResult(isOk, null);
         }
-        private Task CroppedImageAsync(Region data, string savePath)
+        private Task<bool> CroppedImageAsync(Region data, string savePath)
         {
             return Task.Run(() => {
-                CroppedImage(data, savePath);
+                return CroppedImage(data, savePath);
             });
         }
-        private void CroppedImage(Region data, string savePath)
+        private bool CroppedImage(Region data, string savePath)
         {
             string sourceFilePath = data.Tag;
-            if (string.IsNullOrEmpty(sourceFilePath)) return;
-            if (!File.Exists(sourceFilePath)) return;
+            if (string.IsNullOrEmpty(sourceFilePath)) return false;
+            if (!File.Exists(sourceFilePath)) return false;
             FileStream fs = File.OpenRead(sourceFilePath);
             BitmapImage sourceImage = new BitmapImage();
-            sourceImage.BeginInit();
-            sourceImage.StreamSource = fs;
-            sourceImage.CacheOption = BitmapCacheOption.OnLoad;
-            sourceImage.EndInit();
-            fs.Dispose();
+            try
+            {
+                sourceImage.BeginInit();
+                sourceImage.StreamSource = fs;
+                sourceImage.CacheOption = BitmapCacheOption.OnLoad;
+                sourceImage.EndInit();
+            }
+            finally
+            {
+                fs.Dispose();
+            }
             BitmapEncoder encoder = null;
             switch (screenshotConfig.ImageType)
             {
@@ -75,6 +81,7 @@ namespace Ixtelin.Component.FPSServiceEx.Handler
                 encoder.Frames.Add(bmpFrame);
                 encoder.Save(destinationStream);
             }
+            return true;
         }
 
     }

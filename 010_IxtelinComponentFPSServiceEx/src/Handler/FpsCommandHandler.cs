@@ -264,6 +264,7 @@ namespace Ixtelin.Component.FPSServiceEx.Handler
             }
             catch (Exception)
             {
+                return new HandleResult(false, StartStreamingResult.GenericError);
             }
 
             var startResult = await FPSService.Instance.StartStreamingAsyc(xsplitGame, parameter);

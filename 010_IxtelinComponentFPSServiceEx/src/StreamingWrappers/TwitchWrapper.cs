@@ -125,9 +125,12 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                 // lookup fails, the new token stays stored anyway.
                 var channel = await GetChannelAsync();
                 // The network-error flag is passed on so callers can tell a dropped connection
-                // from other failures.
+                // from other failures; the previous account's channel is dropped.
                 if (channel.Result == null)
+                {
+                    cacheChannel = null;
                     return new NetworkResult<string>(null, channel.IsNetworkErr);
+                }
                 cacheChannel = channel.Result;
                 ShareLink = String.Format("http://www.twitch.tv/{0}", cacheChannel.Name);
                 return new NetworkResult<string>(channel.Result.Name);
@@ -267,11 +270,18 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             // the same status with a new game still sends an update.
             if (cacheChannel == null || title == null || cacheChannel.Status == title.Status && cacheChannel.GameName == title.GameName)
                 return new NetworkResult<bool>();
-            // The cache changes before UpdateChannel runs, so even if the update fails, a repeat
-            // call with the same title is then skipped.
+            // The cache changes before UpdateChannel runs and takes its old values back if the
+            // update fails, so a repeat call with the same title is sent again.
+            var oldStatus = cacheChannel.Status;
+            var oldGameName = cacheChannel.GameName;
             cacheChannel.Status = Title.Status;
             cacheChannel.GameName = title.GameName;
             var temp = await UpdateChannel(cacheChannel);
+            if (!temp.Result)
+            {
+                cacheChannel.Status = oldStatus;
+                cacheChannel.GameName = oldGameName;
+            }
             return temp;
         }
         /// <summary>

@@ -23,7 +23,11 @@ namespace Ixtelin.Component.FPSServiceEx.Models.Native
             ret = null;
             var handler = OverlayCallCustom;
             if (handler != null)
-                handler(this, new OverlayCallCustomEventArgs(name, value, ret));
+            {
+                var args = new OverlayCallCustomEventArgs(name, value, ret);
+                handler(this, args);
+                ret = args.Ret;
+            }
         }
 
         public void OnOverlayEvent(string _evet, string code, string desc)
@@ -64,7 +68,7 @@ namespace Ixtelin.Component.FPSServiceEx.Models.Native
 
         public string Value { get; private set; }
 
-        public string Ret { get; private set; }
+        public string Ret { get; set; }
 
     }
 
