@@ -67,7 +67,7 @@ namespace RestrictionsChannel.RemoteControls
 
             foreach (var pair in parameters)
             {
-                sb.Append(string.Format("&{0}={1}", pair.Key, pair.Value));
+                sb.Append(string.Format("&{0}={1}", pair.Key, Uri.EscapeDataString(Convert.ToString(pair.Value))));
             }
 
             // Removes the '&' written before the first pair, so client_id=a and mac_address=b
