@@ -114,9 +114,7 @@ namespace ComponentsDiagnoser
 
         private bool DetectFileVersion(string filePath, string version)
         {
-            bool b = true;
-
-            return b;
+            return true;
         }
 
         private bool DetectFileMd5(string filePath, string Md5)

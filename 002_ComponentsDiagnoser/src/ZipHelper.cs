@@ -133,7 +133,6 @@ namespace ComponentsDiagnoser
                 using (FileStream fsIn = new FileStream(inFile, FileMode.Open))
                 {
                     fsIn.Seek(0, SeekOrigin.Begin);
-                    fsIn.Seek(0, SeekOrigin.Begin);
                     fsIn.Read(szKey, 0, 3);           //读取加密密钥长度   
                     fsIn.Seek(4, SeekOrigin.Begin);
                     fsIn.Read(szIV, 0, 3);            //读取加密向量的长度   
