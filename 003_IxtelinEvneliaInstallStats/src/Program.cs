@@ -26,7 +26,7 @@ namespace Ixtelin.Evnelia.InstallStats
         {
             try
             {
-                var statsUrlTemplate = new StringBuilder("/installstat?action={0}&oldversion={1}&version={2}&uuid={3}");
+                const string statsUrlTemplate = "/installstat?action={0}&oldversion={1}&version={2}&uuid={3}";
                 if (GetRegistryValue("ReportStatus") != "0")
                     return;
 
@@ -39,33 +39,33 @@ namespace Ixtelin.Evnelia.InstallStats
                     var uuid = GetRegistryValue("UUID").ToLower();
                     var oldVersion = GetRegistryValue("OldVersion");
                     var currentVersion = GetRegistryValue("CurrentVersion");
-                    var uriForHash = string.Format(statsUrlTemplate.ToString(), actionString, oldVersion, currentVersion, uuid);
+                    var uriForHash = string.Format(statsUrlTemplate, actionString, oldVersion, currentVersion, uuid);
                     SendStatsRequest(uriForHash);
 
                     CortexGAHitsTracker.Instance.Initialize(currentVersion, 20);
-                    bool result = CortexGAHitsTracker.Instance.SendInstallHitAsync().Result;
+                    CortexGAHitsTracker.Instance.SendInstallHitAsync().Wait();
                 }
                 else if (actionString == "upgrade")
                 {
                     var uuid = GetRegistryValue("UUID").ToLower();
                     var oldVersion = GetRegistryValue("OldVersion");
                     var currentVersion = GetRegistryValue("CurrentVersion");
-                    var uriForHash = string.Format(statsUrlTemplate.ToString(), actionString, oldVersion, currentVersion, uuid);
+                    var uriForHash = string.Format(statsUrlTemplate, actionString, oldVersion, currentVersion, uuid);
                     SendStatsRequest(uriForHash);
 
                     CortexGAHitsTracker.Instance.Initialize(currentVersion, 20);
-                    bool result = CortexGAHitsTracker.Instance.SendUpgradeHitAsync(oldVersion).Result;
+                    CortexGAHitsTracker.Instance.SendUpgradeHitAsync(oldVersion).Wait();
                 }
                 else if (actionString == "uninstall")
                 {
                     var uuid = GetRegistryValue("UUID").ToLower();
                     var oldVersion = GetRegistryValue("OldVersion");
                     var currentVersion = GetRegistryValue("CurrentVersion");
-                    var uriForHash = string.Format(statsUrlTemplate.ToString(), actionString, oldVersion, currentVersion, uuid);
+                    var uriForHash = string.Format(statsUrlTemplate, actionString, oldVersion, currentVersion, uuid);
                     SendStatsRequest(uriForHash);
 
                     CortexGAHitsTracker.Instance.Initialize(currentVersion, 20);
-                    bool result = CortexGAHitsTracker.Instance.SendUninstallHitAsync().Result;
+                    CortexGAHitsTracker.Instance.SendUninstallHitAsync().Wait();
 
                     DeleteItselfByCMD();
                 }
@@ -129,7 +129,7 @@ namespace Ixtelin.Evnelia.InstallStats
                             builder.Append(hashBytes[i].ToString("x2"));
                         }
                         client.DefaultRequestHeaders.Authorization = AuthenticationHeaderValue.Parse(builder.ToString());
-                        var result = client.GetStringAsync(uri).Result;
+                        client.GetStringAsync(uri).Wait();
                     }
                 }
             }
