@@ -6,7 +6,7 @@ namespace ElementSprite
     /// <summary>
     /// 执行一个动作
     /// </summary>
-    /// <remarks>GenerateStoryboard (ActionStage.2.cs) is overridden by each stage.</remarks>
+    /// <remarks>GenerateStoryboard (ActionStage.Storyboard.cs) is overridden by each stage.</remarks>
     public abstract partial class ActionStage : Stage
     {
     }

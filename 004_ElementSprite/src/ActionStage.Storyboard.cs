@@ -18,12 +18,12 @@ namespace ElementSprite
 		{
 			var storyBoard = new Storyboard();
 
-			foreach (var actionStage in this.GetType().GetProperties())
+			foreach (var property in this.GetType().GetProperties())
 			{
-				if (!typeof(ActionStage).IsAssignableFrom(actionStage.PropertyType)) continue;
+				if (!typeof(ActionStage).IsAssignableFrom(property.PropertyType)) continue;
 
-				var obj = (ActionStage)actionStage.GetValue(this, null);
-				var timeline = obj.GenerateStoryboard(element);
+				var actionStage = (ActionStage)property.GetValue(this, null);
+				var timeline = actionStage.GenerateStoryboard(element);
 				storyBoard.Children.Add(timeline);
 			}
 			return storyBoard;
