@@ -56,7 +56,7 @@ namespace Ixtelin.GoogleAnalytics.Core
         private static async Task<string> SendMultiHitsViaPost(IEnumerable<PayloadDataBase> payloadDataList,
                                                                IEnumerable<KeyValuePair<string, string>> httpHeaders = null)
         {
-            var payloadData = ProduceMutilHitsData(payloadDataList);
+            var payloadData = ProduceMultiHitsData(payloadDataList);
             return await SendHitsViaPostCore(payloadData, httpHeaders);
         }
 
@@ -84,7 +84,7 @@ namespace Ixtelin.GoogleAnalytics.Core
         private static async Task<string> SendMultiHitsViaGet(IEnumerable<PayloadDataBase> payloadDataList,
                                                                IEnumerable<KeyValuePair<string, string>> httpHeaders = null)
         {
-            var payloadData = ProduceMutilHitsData(payloadDataList);
+            var payloadData = ProduceMultiHitsData(payloadDataList);
             return await SendHitsViaPostCore(payloadData, httpHeaders);
         }
 
@@ -103,7 +103,7 @@ namespace Ixtelin.GoogleAnalytics.Core
             }
         }
 
-        private static string ProduceMutilHitsData(IEnumerable<PayloadDataBase> payloadData)
+        private static string ProduceMultiHitsData(IEnumerable<PayloadDataBase> payloadData)
         {
             var payloadDataBuilder = new StringBuilder();
             payloadData.ToList().ForEach(pd =>

@@ -55,7 +55,7 @@ namespace Ixtelin.GoogleAnalytics.Core
         private async Task<SendingHitResult> SendMultiHitsViaPost(IEnumerable<PayloadDataBase> payloadDataList,
                                                                   IEnumerable<KeyValuePair<string, string>> httpHeaders = null)
         {
-            var payloadData = ProduceMutilHitsData(payloadDataList);
+            var payloadData = ProduceMultiHitsData(payloadDataList);
             return await SendHitsViaPostCore(payloadData, httpHeaders);
         }
 
@@ -106,7 +106,7 @@ namespace Ixtelin.GoogleAnalytics.Core
         private async Task<SendingHitResult> SendMultiHitsViaGet(IEnumerable<PayloadDataBase> payloadDataList,
                                                                  IEnumerable<KeyValuePair<string, string>> httpHeaders = null)
         {
-            var payloadData = ProduceMutilHitsData(payloadDataList);
+            var payloadData = ProduceMultiHitsData(payloadDataList);
             return await SendHitsViaPostCore(payloadData, httpHeaders);
         }
 
@@ -148,7 +148,7 @@ namespace Ixtelin.GoogleAnalytics.Core
             }
         }
 
-        private string ProduceMutilHitsData(IEnumerable<PayloadDataBase> payloadData)
+        private string ProduceMultiHitsData(IEnumerable<PayloadDataBase> payloadData)
         {
             var payloadDataBuilder = new StringBuilder();
             payloadData.ToList().ForEach(pd =>

@@ -93,7 +93,7 @@ namespace Ixtelin.GoogleAnalytics.Core
                 var properties = parameters.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
                 foreach (var property in properties)
                 {
-                    PayloadDataKeyAttribute payloadKey = property.GetCustomAttribute<PayloadDataKeyAttribute>() as PayloadDataKeyAttribute;
+                    PayloadDataKeyAttribute payloadKey = property.GetCustomAttribute<PayloadDataKeyAttribute>();
                     if (payloadKey == null)
                     {
                         continue;
@@ -112,7 +112,7 @@ namespace Ixtelin.GoogleAnalytics.Core
                         if (payloadKey.IsValueBasedEnum)
                         {
                             propertyValueStr = Enum.Parse(property.PropertyType.IsNullableEnum() ? Nullable.GetUnderlyingType(property.PropertyType) : property.PropertyType,
-                                propertyValueStr.ToString()).GetHashCode().ToString();
+                                propertyValueStr).GetHashCode().ToString();
                         }
                         else
                         {
@@ -172,7 +172,7 @@ namespace Ixtelin.GoogleAnalytics.Core
                 var properties = parameters.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
                 foreach (var property in properties)
                 {
-                    PayloadDataKeyAttribute payloadKey = property.GetCustomAttribute<PayloadDataKeyAttribute>() as PayloadDataKeyAttribute;
+                    PayloadDataKeyAttribute payloadKey = property.GetCustomAttribute<PayloadDataKeyAttribute>();
                     if (payloadKey == null)
                     {
                         continue;
@@ -191,7 +191,7 @@ namespace Ixtelin.GoogleAnalytics.Core
                         if (payloadKey.IsValueBasedEnum)
                         {
                             propertyValueStr = Enum.Parse(property.PropertyType.IsNullableEnum() ? Nullable.GetUnderlyingType(property.PropertyType) : property.PropertyType,
-                                propertyValueStr.ToString()).GetHashCode().ToString();
+                                propertyValueStr).GetHashCode().ToString();
                         }
                         else
                         {

@@ -35,16 +35,16 @@ namespace Ixtelin.GoogleAnalytics.Core.PayloadData
 
         protected override string ProducePlainPayloadData()
         {
-            var temp = InitGenericParameters();
+            var compositor = InitGenericParameters();
 
-            temp.Add(ContentInformationParameters);
+            compositor.Add(ContentInformationParameters);
 
             if (AppTrackingParameters != null)
             {
-                temp.Add(AppTrackingParameters);
+                compositor.Add(AppTrackingParameters);
             }
 
-            return temp.ToString();
+            return compositor.ToString();
         }
 
         public ContentInformationParameters ContentInformationParameters { get; private set; }

@@ -32,11 +32,11 @@ namespace Ixtelin.GoogleAnalytics.Core.PayloadData
 
         protected override string ProducePlainPayloadData()
         {
-            var temp = InitGenericParameters();
+            var compositor = InitGenericParameters();
 
-            temp.Add(ECommerceItemParameters);
+            compositor.Add(ECommerceItemParameters);
 
-            return temp.ToString();
+            return compositor.ToString();
         }
 
         public ECommerceItemParameters ECommerceItemParameters { get; private set; }

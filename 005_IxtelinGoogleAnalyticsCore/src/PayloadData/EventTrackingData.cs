@@ -32,16 +32,16 @@ namespace Ixtelin.GoogleAnalytics.Core.PayloadData
 
         protected override string ProducePlainPayloadData()
         {
-            var temp = InitGenericParameters();
+            var compositor = InitGenericParameters();
 
-            temp.Add(EventTrackingParameters);
+            compositor.Add(EventTrackingParameters);
 
             if (ContentInformationParameters != null)
             {
-                temp.Add(ContentInformationParameters);
+                compositor.Add(ContentInformationParameters);
             }
 
-            return temp.ToString();
+            return compositor.ToString();
         }
 
         public EventTrackingParameters EventTrackingParameters { get; private set; }

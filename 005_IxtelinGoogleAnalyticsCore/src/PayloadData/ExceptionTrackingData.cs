@@ -27,14 +27,14 @@ namespace Ixtelin.GoogleAnalytics.Core.PayloadData
 
         protected override string ProducePlainPayloadData()
         {
-            var temp = InitGenericParameters();
+            var compositor = InitGenericParameters();
 
             if (ExceptionsParameters != null)
             {
-                temp.Add(ExceptionsParameters);
+                compositor.Add(ExceptionsParameters);
             }
 
-            return temp.ToString();
+            return compositor.ToString();
         }
 
         public ExceptionsParameters ExceptionsParameters { get; set; }

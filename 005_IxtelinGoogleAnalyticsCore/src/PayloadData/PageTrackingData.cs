@@ -26,14 +26,14 @@ namespace Ixtelin.GoogleAnalytics.Core.PayloadData
 
         protected override string ProducePlainPayloadData()
         {
-            var temp = InitGenericParameters();
+            var compositor = InitGenericParameters();
 
             if (ContentInformationParameters != null)
             {
-                temp.Add(ContentInformationParameters);
+                compositor.Add(ContentInformationParameters);
             }
 
-            return temp.ToString();
+            return compositor.ToString();
         }
 
         public ContentInformationParameters ContentInformationParameters { get; set; }
