@@ -26,24 +26,24 @@ namespace Ixtelin.Evnelia.UserProfileDataUpdater
             try
             {
 
-                string razercortex = Environment.ExpandEnvironmentVariables(@"%LOCALAPPDATA%\Ixtelin\IxtelinCortex");
-                if (!Directory.Exists(razercortex))
-                    Directory.CreateDirectory(razercortex);
+                string destDir = Environment.ExpandEnvironmentVariables(@"%LOCALAPPDATA%\Ixtelin\IxtelinCortex");
+                if (!Directory.Exists(destDir))
+                    Directory.CreateDirectory(destDir);
 
-                string destDir = Environment.ExpandEnvironmentVariables(@"%LOCALAPPDATA%\Ixtelin\Game Booster");
-                if (Directory.Exists(destDir))
+                string sourceDir = Environment.ExpandEnvironmentVariables(@"%LOCALAPPDATA%\Ixtelin\Game Booster");
+                if (Directory.Exists(sourceDir))
                 {
-                    CopyAllFilesToDestinationDirectory(destDir, razercortex);
-                    Directory.Delete(destDir);
+                    CopyAllFilesToDestinationDirectory(sourceDir, destDir);
+                    Directory.Delete(sourceDir);
                 }
                 else
                 {
-                    destDir = Environment.ExpandEnvironmentVariables(@"%LOCALAPPDATA%\Ixtelin\Evnelia");
-                    if (Directory.Exists(destDir))
+                    sourceDir = Environment.ExpandEnvironmentVariables(@"%LOCALAPPDATA%\Ixtelin\Evnelia");
+                    if (Directory.Exists(sourceDir))
                     {
-                        CopyAllFilesToDestinationDirectory(destDir, razercortex);
+                        CopyAllFilesToDestinationDirectory(sourceDir, destDir);
                     }
-                    Directory.Delete(destDir);
+                    Directory.Delete(sourceDir);
                 }
             }
             catch { }
