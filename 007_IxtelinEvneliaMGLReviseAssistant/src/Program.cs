@@ -20,8 +20,8 @@ namespace Ixtelin.Evnelia.MGLReviseAssistant
 
                     var version = xmlDoc.Element("GameSignatureList").Element("GameListInfo").Element("Version");
                     Version fileVersion = Version.Parse(version.Value);
-                    Version newVersion = new Version("1.0.37");
-                    if (fileVersion <= newVersion)
+                    Version lastOutdatedVersion = new Version("1.0.37");
+                    if (fileVersion <= lastOutdatedVersion)
                     {
                         File.Delete(xmlFile);
                     }
