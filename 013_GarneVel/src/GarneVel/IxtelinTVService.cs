@@ -24,7 +24,6 @@ namespace GarneVel
             this.token = token;
             this.clientId = clientId;
             this.serviceUri = serviceUri;
-            this.clientId = clientId;
             _helper = new RequestHelper(serviceUri, clientId);
             _client = new HttpClient();
         }
@@ -33,9 +32,7 @@ namespace GarneVel
         {
             var request = _helper.GetCreateStreamRequest(title, tag, description, token);
 
-            var result = await _client.SendAsync(request);
-
-            HttpResponseMessage response = result;
+            var response = await _client.SendAsync(request);
 
             DataResult<StreamInfo> state = new DataResult<StreamInfo>();
 

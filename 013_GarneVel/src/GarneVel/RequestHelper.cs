@@ -67,12 +67,12 @@ namespace GarneVel
             
                 if(!string.IsNullOrEmpty(res))
                 { 
-                    string[] filed = res.Split(':');
-                    if (filed.Length == 2)
+                    string[] field = res.Split(':');
+                    if (field.Length == 2)
                     {
 
-                        string key = filed[0].Replace('"', ' ').Trim();
-                        string value = filed[1].Replace('"', ' ').Trim();
+                        string key = field[0].Replace('"', ' ').Trim();
+                        string value = field[1].Replace('"', ' ').Trim();
                         if (!paramers.Keys.Contains(key))
                         { 
                             paramers.Add(key,value);
