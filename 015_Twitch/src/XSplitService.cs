@@ -22,9 +22,7 @@ namespace Twitch
             if (string.Equals(serviceName, "Twitch", StringComparison.OrdinalIgnoreCase))
             {
                 // Use generic interface acessor for detect target method
-                var me = typeof(Twitch);
-                var method = me.GetMethod(methodName);
-                method.Invoke(this, new object[] { pParams, pResults });
+                typeof(Twitch).GetMethod(methodName).Invoke(this, new object[] { pParams, pResults });
             }
         }
 
