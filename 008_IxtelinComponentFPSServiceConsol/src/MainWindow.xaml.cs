@@ -100,7 +100,7 @@ namespace Ixtelin.Component.FPSService.ConsoleViewer
             var caster = XSplitGameCasterEx.Instance;
             try
             {
-                await caster.InitlizeAsync(true, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ConsoleViewerCaster.log"));
+                await caster.InitializeAsync(true, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ConsoleViewerCaster.log"));
                 await Task.Run(() => caster.SelectVideoCardInputType(Config.Input));
                 await caster.SendAudioToStreamOnlyConsoleAsync(Config.SendAudioToStreamOnly);
                 await caster.SetWebcamAsync(Config.Device);

@@ -850,7 +850,7 @@ namespace Ixtelin.Component.FPSServiceEx
                     SetRecordingEncoder(recordCofig.EncoderNamePro);
             }
         }
-        public static Task InitlizeConfigAsync(string json)
+        public static Task InitializeConfigAsync(string json)
         {
             return Task.Run(() =>
             {
@@ -864,7 +864,7 @@ namespace Ixtelin.Component.FPSServiceEx
                 }
                 catch (Exception ex)
                 {
-                    FPSService.Instance.PrintLog("InitlizeAllConfig Error" + ex.Message);
+                    FPSService.Instance.PrintLog("InitializeAllConfig Error" + ex.Message);
                 }
                 if (AllConfig == null|| isDisposed)
                     AllConfig = CreateDefaultConfig();

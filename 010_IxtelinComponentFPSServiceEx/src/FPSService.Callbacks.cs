@@ -81,7 +81,7 @@ namespace Ixtelin.Component.FPSServiceEx
                         else
                         {
                             await XSplitGameCasterEx.Instance.ShowHideBRB(false);
-                            if (IsRecording) UPdateRecordSimbaLED(lastRecordingStatus);
+                            if (IsRecording) UpdateRecordSimbaLED(lastRecordingStatus);
                             else if (IsStreaming) UpdateStreamSimbaLED(lastStreamingStatus);
                         }
                     }
@@ -427,7 +427,7 @@ namespace Ixtelin.Component.FPSServiceEx
             }
 
         }
-        private void UPdateRecordSimbaLED(RecordingStatus status)
+        private void UpdateRecordSimbaLED(RecordingStatus status)
         {
             if(status== RecordingStatus.Started)
             {
@@ -458,7 +458,7 @@ namespace Ixtelin.Component.FPSServiceEx
 
         #region MEF
 
-        Task InitlizeMEF()
+        Task InitializeMEF()
         {
             return Task.Run(() =>
             {

@@ -64,7 +64,7 @@ namespace Ixtelin.Component.FPSServiceEx
             }
 
         }
-        private async Task ApplyMicphoneSpeakerAsync()
+        private async Task ApplyMicrophoneSpeakerAsync()
         {
             var commonConfig = FPSConfigManager.AllConfig.CommonConfig;
 
@@ -143,13 +143,13 @@ namespace Ixtelin.Component.FPSServiceEx
             Assembly assembly = Assembly.GetEntryAssembly();
             string path = Path.GetDirectoryName(assembly.Location) + "\\";
             await FPSManagerWrapper.NotifyInGameAsync("StartIGLRecording", path);
-            rigInitlized = true;
+            rigInitialized = true;
         }
 
         private async Task StopIGL()
         {
             await FPSManagerWrapper.NotifyInGameAsync("StopIGLRecording", null);
-            rigInitlized = false;
+            rigInitialized = false;
         }
 
         private void SetDefaultEncoder()
@@ -264,11 +264,11 @@ namespace Ixtelin.Component.FPSServiceEx
             if (isEnable)
             {
                 cacheManager = new CacheDataManager();
-                IntitlizeDebugLog("DebugConsole", ".log", 10, "FPSLog\\DebugConsole\\");
-                await InitlizeMEF();
+                InitializeDebugLog("DebugConsole", ".log", 10, "FPSLog\\DebugConsole\\");
+                await InitializeMEF();
                 XSplitGameCasterEx.Instance.RecordingStart -= Instance_RecordStarted;
                 XSplitGameCasterEx.Instance.RecordingStart += Instance_RecordStarted;
-                await XSplitGameCasterEx.Instance.InitlizeAsync();
+                await XSplitGameCasterEx.Instance.InitializeAsync();
                 XSplitGameCasterEx.Instance.StreamEvent -= Instance_StreamEvent;
                 XSplitGameCasterEx.Instance.StreamEvent += Instance_StreamEvent;
                 if (isFirstStart)
@@ -286,31 +286,31 @@ namespace Ixtelin.Component.FPSServiceEx
                 var setNvidaResult = await Task.Run(() => FPSManagerWrapper.SetNVIDIAProfileEx("IxtelinCortex Profile", "IxtelinCortex.exe"));
                 Debug.WriteLine(nameof(setNvidaResult) + ":" + setNvidaResult);
                 ApplyAllHotkey(FPSConfigManager.AllConfig.ShortcutKeyConfig);
-                await GetMicrophohneAsync();
+                await GetMicrophoneAsync();
                 await GetSpeakerAsync();
                 await SetDefaultDevice();
-                await ApplyMicphoneSpeakerAsync();
+                await ApplyMicrophoneSpeakerAsync();
                 await GetEncoderListAsync();
                 var totalDelayMilliseconds = 0;
-                while (rigInitlized == false)
+                while (rigInitialized == false)
                 {
                     if (totalDelayMilliseconds > 20000)
                     {
                         break;
                     }
-                    Debug.WriteLine("rigInitlized==false" + DateTime.Now);
+                    Debug.WriteLine("rigInitialized==false" + DateTime.Now);
                     totalDelayMilliseconds += 100;
                     await Task.Delay(100);
                 }
-                InitlizeEvent(_systemManager);
-                if (rigInitlized == true)
+                InitializeEvent(_systemManager);
+                if (rigInitialized == true)
                 {
-                    var log = "rigInitlized==true" + DateTime.Now;
+                    var log = "rigInitialized==true" + DateTime.Now;
                     System.Diagnostics.Debug.WriteLine(log);
                 }
                 else
                 {
-                    var log = "rigInitlized timeOut" + DateTime.Now;
+                    var log = "rigInitialized timeOut" + DateTime.Now;
                     System.Diagnostics.Debug.WriteLine(log);
                 }
                 //add webcam  device LED 
@@ -344,7 +344,7 @@ namespace Ixtelin.Component.FPSServiceEx
             Debug.WriteLine($"{nameof(EnableGamecastAsync)}1 {isEnable}");
         }
 
-        public void InitlizeEvent(ISystemManager systemManager)
+        public void InitializeEvent(ISystemManager systemManager)
         {
             if (systemManager != null)
             {
@@ -360,14 +360,14 @@ namespace Ixtelin.Component.FPSServiceEx
                 _systemManager.DefaultSpeakerDeviceChanged -= _systemManager_DefaultSpeakerDeviceChanged;
             }
         }
-        public Logger IntitlizeDebugLog(string logName, string extension = ".log", int fileCount = 10, string dir = "FPSLog\\DebugConsole\\")
+        public Logger InitializeDebugLog(string logName, string extension = ".log", int fileCount = 10, string dir = "FPSLog\\DebugConsole\\")
         {
             try
             {
                 if (debugLogger == null)
                     debugLogger = new Logger();
 
-                var result = debugLogger.IntitlizeLog(logName, extension, fileCount, dir);
+                var result = debugLogger.InitializeLog(logName, extension, fileCount, dir);
                 if (result == true)
                 {
                     if (System.Diagnostics.Debug.Listeners.Contains(lastDelegateTraceListener))
@@ -385,7 +385,7 @@ namespace Ixtelin.Component.FPSServiceEx
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debug.WriteLine(string.Format("{0} Ex:{1}", nameof(IntitlizeDebugLog), ex));
+                System.Diagnostics.Debug.WriteLine(string.Format("{0} Ex:{1}", nameof(InitializeDebugLog), ex));
             }
             return null;
         }

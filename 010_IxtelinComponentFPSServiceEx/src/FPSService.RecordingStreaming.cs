@@ -62,7 +62,7 @@ namespace Ixtelin.Component.FPSServiceEx
        
        
 
-        public async Task<List<Microphone>> GetMicrophohneAsync()
+        public async Task<List<Microphone>> GetMicrophoneAsync()
         {
             var tempList = await cacheManager.GetCacheDataAsync<List<Microphone>>(cacheMicrophoneListID, TimeSpan.FromSeconds(2));
             if (tempList != null && tempList.Count > 0)
@@ -75,7 +75,7 @@ namespace Ixtelin.Component.FPSServiceEx
 
         internal async Task RequestMicrophoneSpeakerStatus()
         {
-            await this.GetMicrophohneAsync();
+            await this.GetMicrophoneAsync();
             await this.GetSpeakerAsync();
 
             InOutputDeviceStatus tempMicrophoneStatus = await CheckMicrophoneStatus();
@@ -221,7 +221,7 @@ namespace Ixtelin.Component.FPSServiceEx
             }
             await ApplyRecordingWatermarkAsync();
             await this.ApplyBRBAsync();
-            await ApplyMicphoneSpeakerAsync();
+            await ApplyMicrophoneSpeakerAsync();
 
            
 

@@ -39,7 +39,7 @@ namespace Ixtelin.Component.FPSServiceEx
             {
                 FPSConfigManager.AllConfig.CommonConfig.SelectedMicrophone = null;
           
-                var tempMicrophone = await GetMicrophohneAsync();
+                var tempMicrophone = await GetMicrophoneAsync();
                 if (tempMicrophone != null)
                 {
                     DefaultMicrophone = tempMicrophone.FirstOrDefault(m => m.DefaultConsole != null);
@@ -122,7 +122,7 @@ namespace Ixtelin.Component.FPSServiceEx
             SetStreamAndRecordInfoTipStatus(true);
         }
 
-        internal void KillProgress(string processName)
+        internal void KillProcess(string processName)
         {
             try
             {
@@ -137,7 +137,7 @@ namespace Ixtelin.Component.FPSServiceEx
             }
             catch (Exception ex)
             {
-                PrintLog(String.Format("KillProgress Error:{0}", ex.Message));
+                PrintLog(String.Format("KillProcess Error:{0}", ex.Message));
             }
         }
 

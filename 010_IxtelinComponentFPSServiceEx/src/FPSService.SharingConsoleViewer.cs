@@ -286,7 +286,7 @@ namespace Ixtelin.Component.FPSServiceEx
                         }
 
                         if (IsRecording)
-                            this.UPdateRecordSimbaLED(lastRecordingStatus);
+                            this.UpdateRecordSimbaLED(lastRecordingStatus);
                         else if (IsStreaming)
                             this.UpdateStreamSimbaLED(lastStreamingStatus);
                     }
@@ -454,7 +454,7 @@ namespace Ixtelin.Component.FPSServiceEx
             if (notifyViewer && this.windowMessageHelper != null)
                 await this.windowMessageHelper.SendMessageByProcessAsync(gameCasterViewerExe, "Close");
 
-            await DestoryMessageBridge();
+            await DestroyMessageBridge();
         }
 
         public async Task OpenConsoleViewer(string inputType)
@@ -546,11 +546,11 @@ namespace Ixtelin.Component.FPSServiceEx
             return boxes;
         }
 
-        #region Comminicate with GameCasterViewer
+        #region Communicate with GameCasterViewer
 
         private async Task CreateMessageBridge()
         {
-            await this.DestoryMessageBridge();
+            await this.DestroyMessageBridge();
 
             windowMessageHelper = new WindowMessageHelper();
             cortexHwnd = windowMessageHelper.SetHandle(System.Windows.Application.Current.MainWindow);
@@ -567,7 +567,7 @@ namespace Ixtelin.Component.FPSServiceEx
             ResolveJsCall(0, e.Type, e.DataInfo, ResolveHandleType.ConsoleViewerToCortex);
         }
 
-        private Task DestoryMessageBridge()
+        private Task DestroyMessageBridge()
         {
             return Task.Run(() =>
             {

@@ -14,11 +14,11 @@ namespace Ixtelin.Component.FPSServiceEx
 {
     public partial class FPSService : IFPSService
     {
-        public async Task<StartStreamingResult> StartStreamingAsyc(XsplitGame xsplitGame, object parameter)
+        public async Task<StartStreamingResult> StartStreamingAsync(XsplitGame xsplitGame, object parameter)
         {
             if (LastGameTitleInfo == null)
             {
-                Debug.WriteLine("StartStreamingAsyc Failed.GameInfo Null");
+                Debug.WriteLine("StartStreamingAsync Failed.GameInfo Null");
                 return StartStreamingResult.Failed;
             }
             if (IsStreaming || IsRecording)
@@ -53,7 +53,7 @@ namespace Ixtelin.Component.FPSServiceEx
             await SetStreamingDelayAsync(config.IsDelay ? config.Delay : 0, true, true);
             await ApplyStreamingWatermarkAsync();
             await ApplyBRBAsync(null);
-            await ApplyMicphoneSpeakerAsync();
+            await ApplyMicrophoneSpeakerAsync();
 
             List<string> encoderList = await GetEncoderListAsync();
             bool hasSoftwareEncoder = encoderList.FirstOrDefault(m => m.StartsWith("x264") || m.StartsWith("openh264")) != null;

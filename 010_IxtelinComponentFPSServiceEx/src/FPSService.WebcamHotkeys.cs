@@ -239,7 +239,7 @@ namespace Ixtelin.Component.FPSServiceEx
                 }
                 if (realSenseCount == 1 && realSenseItem != null)
                 {
-                    var mics = await GetMicrophohneAsync();
+                    var mics = await GetMicrophoneAsync();
                     if (mics != null)
                     {
                          foreach (Evnelia.Model.FPS.Microphone mic in mics)
@@ -385,7 +385,7 @@ namespace Ixtelin.Component.FPSServiceEx
 
             if (!isNone && propertyInfo != null)
             {
-                bool isSame = IsSampeKey(propertyInfo.Name, type);
+                bool isSame = IsSameKey(propertyInfo.Name, type);
                 if (isSame) return true;
                 else return false;
             }
@@ -464,7 +464,7 @@ namespace Ixtelin.Component.FPSServiceEx
 
         }
 
-        private bool IsSampeKey(string name, HotkeyType type)
+        private bool IsSameKey(string name, HotkeyType type)
         {
 
 

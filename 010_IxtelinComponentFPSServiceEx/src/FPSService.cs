@@ -105,7 +105,7 @@ namespace Ixtelin.Component.FPSServiceEx {
         bool? isGamecastRunning = null;
         bool isEnableHotkey = false;
         bool isNotifiedFrameDropped;
-        bool rigInitlized;
+        bool rigInitialized;
         IntPtr? cortexHwnd;
         WindowMessageHelper windowMessageHelper;
         const string gameCasterViewerExe = "GamecasterViewer";
@@ -188,7 +188,7 @@ namespace Ixtelin.Component.FPSServiceEx {
             string videoDeviceName = null;
             if (lastGamePid == XSplitGameCasterEx.Instance.ConsoleViewPid) {
                 videoDeviceName = lastVideoCardDevice;
-                UPdateRecordSimbaLED(status);
+                UpdateRecordSimbaLED(status);
             }
             #region Write BigData
 
@@ -308,7 +308,7 @@ namespace Ixtelin.Component.FPSServiceEx {
         /// </summary>
         /// <param name="userConfig"></param>
         public async Task InitModule(string userConfig) {
-            await FPSConfigManager.InitlizeConfigAsync(userConfig);
+            await FPSConfigManager.InitializeConfigAsync(userConfig);
 
             if (_activationInfoService != null) {
                 _activationInfoService.OnProStatusChanged -= _activationInfoService_OnProStatusChanged;
@@ -383,7 +383,7 @@ namespace Ixtelin.Component.FPSServiceEx {
         }
 
 
-        internal async void RIGInitlized() {
+        internal async void RIGInitialized() {
             await StartIGL();
         }
 
@@ -430,8 +430,8 @@ namespace Ixtelin.Component.FPSServiceEx {
             });
         }
 
-        internal async Task<AuthCodeResult> GetAuthCodeAsync(Ixtelin.Evnelia.Model.FPS.StreamingPlatform platfom, StreamingLoginParameter parameter) {
-            IStreamingWrapper wrapper = Instance.GetStreamingWrapper(platfom);
+        internal async Task<AuthCodeResult> GetAuthCodeAsync(Ixtelin.Evnelia.Model.FPS.StreamingPlatform platform, StreamingLoginParameter parameter) {
+            IStreamingWrapper wrapper = Instance.GetStreamingWrapper(platform);
             if (wrapper == null) return null;
             var autoResult = await wrapper.GetAuthCodeAsync(parameter);
             if (autoResult.Result == null) return null;

@@ -13,7 +13,7 @@ namespace Ixtelin.Component.FPSServiceEx
     {
         private StreamWriter _writer;
 
-        public bool IntitlizeLog(string logName, string extension, int fileCount, string dir)
+        public bool InitializeLog(string logName, string extension, int fileCount, string dir)
         {
             try
             {

@@ -118,10 +118,10 @@ namespace Ixtelin.Component.FPSServiceEx
             gameCasterSemaphoreSlim = new SemaphoreSlim(1, 1);
         }
 
-        public async Task InitlizeAsync(bool simplify = false, string logName = "Caster.log")
+        public async Task InitializeAsync(bool simplify = false, string logName = "Caster.log")
         {
 
-            await InitlizeXsplitLogAsync(logName);
+            await InitializeXsplitLogAsync(logName);
             await InitXsplitGameCaster(simplify);
             await SetGamecasterProperty("hotkey\\overlay-enable", "0");
             await SetGamecasterProperty("hotkey\\others-enable", "0");
@@ -146,12 +146,12 @@ namespace Ixtelin.Component.FPSServiceEx
                 await SetGamecasterProperty("camera\\preview-vcamid", "razercam");
                 streamServiceMgr = new XSplitServicesMgr();
                 streamServiceMgr.Configuration = FPSService.Instance.XConfiguration;
-                Debug.WriteLine("Initlize XsplitGameCasterEx");
+                Debug.WriteLine("Initialize XsplitGameCasterEx");
             }
 
         }
 
-        private Task InitlizeXsplitLogAsync(string logName)
+        private Task InitializeXsplitLogAsync(string logName)
         {
             return Task.Run(() =>
             {
@@ -166,7 +166,7 @@ namespace Ixtelin.Component.FPSServiceEx
                 {
                     Debug.WriteLine("Casterlog Error " + err);
                 }
-                xsplitLogStream = InitlizeXsplitLog();
+                xsplitLogStream = InitializeXsplitLog();
             });
         }
 
@@ -203,7 +203,7 @@ namespace Ixtelin.Component.FPSServiceEx
             }
         }
 
-        private AnonymousPipeServerStream InitlizeXsplitLog()
+        private AnonymousPipeServerStream InitializeXsplitLog()
         {
             AnonymousPipeServerStream _serverPipeStream = new AnonymousPipeServerStream(
                 PipeDirection.Out, HandleInheritability.Inheritable);

@@ -267,7 +267,7 @@ namespace Ixtelin.Component.FPSServiceEx.Handler
                 return new HandleResult(false, StartStreamingResult.GenericError);
             }
 
-            var startResult = await FPSService.Instance.StartStreamingAsyc(xsplitGame, parameter);
+            var startResult = await FPSService.Instance.StartStreamingAsync(xsplitGame, parameter);
             var isOk = startResult == StartStreamingResult.Noerror || startResult == StartStreamingResult.NoRecording;
             string link = null;
             var currentAccount = FPSService.Instance.CurrentStreamingAccount;

@@ -20,7 +20,7 @@ namespace Ixtelin.Component.FPSServiceEx.Handler
             return Task.Run(() =>
             {
                 HandleResult result = null;
-                FPSService.Instance.RIGInitlized();
+                FPSService.Instance.RIGInitialized();
                 return result;
             });
         }

@@ -9,7 +9,7 @@ using Ixtelin.Component.FPSServiceEx.Models.InGame;
 namespace Ixtelin.Component.FPSServiceEx.Handler
 {
     [Export(typeof(IHandler))]
-    class GetRecordingFilesHandle : BaseHandler
+    class GetRecordingFilesHandler : BaseHandler
     {
         public override string Command { get { return "GetRecordingFiles"; } }
         protected override async Task<HandleResult> DoExecuteAsync(int pid, string json)

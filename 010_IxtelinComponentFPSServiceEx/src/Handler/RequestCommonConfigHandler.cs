@@ -6,7 +6,7 @@ using Ixtelin.Component.FPSServiceEx.Models;
 namespace Ixtelin.Component.FPSServiceEx.Handler
 {
     [Export(typeof(IHandler))]
-    class RequestCommonConfigHandle : BaseHandler
+    class RequestCommonConfigHandler : BaseHandler
     {
         public override string Command
         {
