@@ -504,7 +504,7 @@ namespace Ixtelin.Component.FPSServiceEx
         /// <summary>
         /// 解析快捷键
         /// </summary>
-        private void AnalysisShotKey(string key, out int vkey, out bool isCtrlPress, out bool isAltPress,out bool isShiftPress)
+        private void AnalyzeShortcutKey(string key, out int vkey, out bool isCtrlPress, out bool isAltPress,out bool isShiftPress)
         {
             vkey = 0;
             isCtrlPress = false;
@@ -581,22 +581,22 @@ namespace Ixtelin.Component.FPSServiceEx
         {
             FPSConfigManager.AllConfig.ShortcutKeyConfig = new ShortcutKeyConfig();
 
-            bool tempCtrl = false ,tempAlt = false ,tempShift=false ;
+            bool notifyJs = false, notifyCortex = false, save = false;
            
-            SetHotkey(shortcutKeyConfig.ClickableOverlayHotkey, HotkeyType.ClickableOverlay, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.MuteMicHotkey, HotkeyType.Mic, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.PushToTalkHotkey, HotkeyType.PushToTalk, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.MuteSystemAudioHotkey, HotkeyType.SystemAudio, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.ScreenshotHotkey, HotkeyType.Screenshot, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.ShowHideAnnotationHotkey, HotkeyType.Annotation, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.ShowHideFpsHotkey, HotkeyType.FPS, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.ShowHideOverlayHotkey, HotkeyType.Overlay, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.ShowHideTwitchChatHotkey, HotkeyType.Chat, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.ShowHideWebcamHotkey, HotkeyType.Webcam, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.StartStopStreamHotkey, HotkeyType.Streaming, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.VideoCaptureHotKey, HotkeyType.VideoCapture, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.ShowHideTwitchCommercialHotkey, HotkeyType.Commercial, tempCtrl, tempAlt, tempShift);
-            SetHotkey(shortcutKeyConfig.ShowHideBRBHotkey, HotkeyType.BRB, tempCtrl, tempAlt, true);
+            SetHotkey(shortcutKeyConfig.ClickableOverlayHotkey, HotkeyType.ClickableOverlay, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.MuteMicHotkey, HotkeyType.Mic, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.PushToTalkHotkey, HotkeyType.PushToTalk, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.MuteSystemAudioHotkey, HotkeyType.SystemAudio, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.ScreenshotHotkey, HotkeyType.Screenshot, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.ShowHideAnnotationHotkey, HotkeyType.Annotation, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.ShowHideFpsHotkey, HotkeyType.FPS, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.ShowHideOverlayHotkey, HotkeyType.Overlay, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.ShowHideTwitchChatHotkey, HotkeyType.Chat, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.ShowHideWebcamHotkey, HotkeyType.Webcam, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.StartStopStreamHotkey, HotkeyType.Streaming, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.VideoCaptureHotKey, HotkeyType.VideoCapture, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.ShowHideTwitchCommercialHotkey, HotkeyType.Commercial, notifyJs, notifyCortex, save);
+            SetHotkey(shortcutKeyConfig.ShowHideBRBHotkey, HotkeyType.BRB, notifyJs, notifyCortex, true);
         }
 
         async Task ApplyRecordingWatermarkAsync()

@@ -283,8 +283,8 @@ namespace Ixtelin.Component.FPSServiceEx
                     Debug.WriteLine("startHookAsync Enable Gamecaster：" + "EnableGameCasterAsync");
                 }
 
-                var setNvidaResult = await Task.Run(() => FPSManagerWrapper.SetNVIDIAProfileEx("IxtelinCortex Profile", "IxtelinCortex.exe"));
-                Debug.WriteLine(nameof(setNvidaResult) + ":" + setNvidaResult);
+                var setNvidiaResult = await Task.Run(() => FPSManagerWrapper.SetNVIDIAProfileEx("IxtelinCortex Profile", "IxtelinCortex.exe"));
+                Debug.WriteLine(nameof(setNvidiaResult) + ":" + setNvidiaResult);
                 ApplyAllHotkey(FPSConfigManager.AllConfig.ShortcutKeyConfig);
                 await GetMicrophoneAsync();
                 await GetSpeakerAsync();

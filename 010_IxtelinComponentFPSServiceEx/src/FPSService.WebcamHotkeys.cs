@@ -355,12 +355,12 @@ namespace Ixtelin.Component.FPSServiceEx
             bool isCtrl;
             bool isAlt;
             bool isShift;
-            AnalysisShotKey(key, out keyValue, out isCtrl, out isAlt, out isShift);
+            AnalyzeShortcutKey(key, out keyValue, out isCtrl, out isAlt, out isShift);
 
-            bool flag = SetHotkeyCode(keyValue, isCtrl, isAlt, isShift, type, notifyJs, notifyCortex);
+            bool isSet = SetHotkeyCode(keyValue, isCtrl, isAlt, isShift, type, notifyJs, notifyCortex);
             if (save)
                 FPSConfigManager.RaiseInGameSaveConfig();
-            return flag;
+            return isSet;
         }
 
         public bool SetHotkeyCode(int keyValue, bool isCtrlPress, bool isAltPress, bool isShiftPress, HotkeyType type, bool notifyJs = true, bool notifyCortex = true)
@@ -369,7 +369,7 @@ namespace Ixtelin.Component.FPSServiceEx
             int altInt = isAltPress ? 1 : 0;
             int shiftInt = isShiftPress ? 1 : 0;
             string keyString = string.Format("{0},{1},{2},{3}", keyValue, isCtrlPress ? 1 : 0, isAltPress ? 1 : 0, isShiftPress ? 1 : 0);
-            int flag = -1;
+            int resultCode = -1;
 
 
             System.Reflection.PropertyInfo[] pis = FPSConfigManager.AllConfig.ShortcutKeyConfig.GetType().GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
@@ -385,9 +385,7 @@ namespace Ixtelin.Component.FPSServiceEx
 
             if (!isNone && propertyInfo != null)
             {
-                bool isSame = IsSameKey(propertyInfo.Name, type);
-                if (isSame) return true;
-                else return false;
+                return IsSameKey(propertyInfo.Name, type);
             }
             else
             {
@@ -400,64 +398,64 @@ namespace Ixtelin.Component.FPSServiceEx
                 {
                     case HotkeyType.Screenshot:
                         FPSConfigManager.SetScreenshotHotkey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetScreenshotHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetScreenshotHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.VideoCapture:
                         FPSConfigManager.SetVideoCaptureHotKey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetRecordingHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetRecordingHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.ClickableOverlay:
                         FPSConfigManager.SetClickableOverlayHotkey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetClickableOverlayHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetClickableOverlayHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.Mic:
                         FPSConfigManager.SetMuteMicHotkey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetMuteMicHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetMuteMicHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.SystemAudio:
                         FPSConfigManager.SetMuteSystemAudioHotkey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetMuteSystemAudioHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetMuteSystemAudioHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.PushToTalk:
                         FPSConfigManager.SetPushToTalkHotkey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetPushToTalkHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetPushToTalkHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.Annotation:
                         FPSConfigManager.SetShowHideAnnotationHotkey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetShowHideAnnotationHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetShowHideAnnotationHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.FPS:
                         FPSConfigManager.SetShowHideFpsHotkey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetShowHideFpsHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetShowHideFpsHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.Overlay:
                         FPSConfigManager.SetShowHideOverlayHotkey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetShowHideOverlayHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetShowHideOverlayHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.Chat:
                         FPSConfigManager.SetShowHideTwitchChatHotkey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetShowHideTwitchChatHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetShowHideTwitchChatHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.Streaming:
                         FPSConfigManager.SetStartStopStreamHotkey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetStreamingHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetStreamingHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.Webcam:
                         FPSConfigManager.SetShowHideWebcamHotkey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetShowHideWebcamHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetShowHideWebcamHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.Commercial:
                         FPSConfigManager.SetShowHideTwitchCommercialHotkey(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetShowHideTwitchCommercialHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetShowHideTwitchCommercialHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     case HotkeyType.BRB:
                         FPSConfigManager.SetShowHideBRBHotkeyEx(keyString, notifyJs, notifyCortex);
-                        flag = FPSManagerWrapper.SetShowHideBRBHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
+                        resultCode = FPSManagerWrapper.SetShowHideBRBHotkeyEx(keyValueNew, ctrlInt, altInt, shiftInt);
                         break;
                     default:
                         break;
                 }
-                return flag == 0;
+                return resultCode == 0;
             }
 
 

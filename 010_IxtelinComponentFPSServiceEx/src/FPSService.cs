@@ -394,23 +394,22 @@ namespace Ixtelin.Component.FPSServiceEx {
         internal void SetEnableHotkey(bool isEnable) {
             isEnableHotkey = isEnable;
             int code;
-            bool winKey, altKey, ctrlKey;
-            AnalysisShotKey(FPSConfigManager.AllConfig.ShortcutKeyConfig.ClickableOverlayHotkey, out code, out winKey, out altKey, out ctrlKey);
-            int winModifier = winKey ? 1 : 0;
-            int altModifier = altKey ? 1 : 0;
+            bool ctrlKey, altKey, shiftKey;
+            AnalyzeShortcutKey(FPSConfigManager.AllConfig.ShortcutKeyConfig.ClickableOverlayHotkey, out code, out ctrlKey, out altKey, out shiftKey);
             int controlModifier = ctrlKey ? 1 : 0;
+            int altModifier = altKey ? 1 : 0;
+            int shiftModifier = shiftKey ? 1 : 0;
 
             UInt32 shortCode = unchecked((UInt32)code);
-            int n = -1;
             if (isEnable) {
-                n = FPSManagerWrapper.SetClickableOverlayHotkeyEx(shortCode, winModifier, altModifier, controlModifier);
+                FPSManagerWrapper.SetClickableOverlayHotkeyEx(shortCode, controlModifier, altModifier, shiftModifier);
             } else {
-                n = FPSManagerWrapper.SetClickableOverlayHotkeyEx(0, 0, 0, 0);
+                FPSManagerWrapper.SetClickableOverlayHotkeyEx(0, 0, 0, 0);
             }
         }
 
         /// <summary>
-        /// Notify Key presssed.
+        /// Notify Key pressed.
         /// </summary>
         /// <param name="shortcutKeyType"></param>
         /// <returns></returns>
