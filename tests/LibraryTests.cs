@@ -81,10 +81,11 @@ namespace Tests
             InNewCurrentDirectory();
             Directory.CreateDirectory(Path.Combine(Environment.CurrentDirectory, "lib"));
             var aDone = new ManualResetEventSlim();
+            var bAdded = new ManualResetEventSlim();
             using (var http = new HttpListener())
             {
-                // b.dll is sent only once a.dll has been moved into place
-                var url = Serve(http, name => { if (name == "b.dll") aDone.Wait(TimeSpan.FromSeconds(30)); return Dll; });
+                // a.dll is sent once b.dll is on the list, and b.dll only once a.dll has been moved into place
+                var url = Serve(http, name => { (name == "b.dll" ? aDone : bAdded).Wait(TimeSpan.FromSeconds(30)); return Dll; });
                 var diagnose = ComponentFactory.GetComponentsDiagnose();
                 ComponentDownloadInfo done = null;
                 var completed = new ManualResetEventSlim();
@@ -94,6 +95,7 @@ namespace Tests
                 for (var ms = DateTime.Now.Millisecond; ms == DateTime.Now.Millisecond;) { } // both started in the same millisecond
                 diagnose.DownloadDll("a.dll", url + "a.dll", "lib", "1.0", Md5(Dll));
                 diagnose.DownloadDll("b.dll", url + "b.dll", "lib", "1.0", Md5(Dll));
+                bAdded.Set();
                 Assert.True(completed.Wait(TimeSpan.FromSeconds(30)));
                 Assert.Equal(DownloadStatus.Completed, done.Status);
                 Assert.Equal(Dll, File.ReadAllBytes(Path.Combine(Environment.CurrentDirectory, "lib", "b.dll")));
