@@ -1028,13 +1028,11 @@ namespace Ixtelin.Component.FPSServiceEx
         {
             if (AllConfig.StreamingConfig.Accounts == null)
                 return null;
-            var account = AllConfig.StreamingConfig.Accounts.FirstOrDefault(m => m.IsSelected);
-            return account;
+            return AllConfig.StreamingConfig.Accounts.FirstOrDefault(m => m.IsSelected);
         }
         public static string GetAllConfig()
         {
-            var r = JsonHelper.JsonSerialize(AllConfig);
-            return r;
+            return JsonHelper.JsonSerialize(AllConfig);
         }
         #endregion
         #region Interface

@@ -195,13 +195,11 @@ namespace Ixtelin.Component.FPSServiceEx
         }
         string EncoderNameToPublic(string name)
         {
-            string result = name.Replace("_64", "").Replace("_mem", "");
-            return result;
+            return name.Replace("_64", "").Replace("_mem", "");
         }
-        List<string> EncoderListToPublich(List<string> sourceList)
+        List<string> EncoderListToPublic(List<string> sourceList)
         {
-            List<string> newList1 = sourceList.Select(m => m = EncoderNameToPublic(m)).Distinct().ToList();
-            return newList1;
+            return sourceList.Select(m => EncoderNameToPublic(m)).Distinct().ToList();
         }
         private string GetDefaultEncoder()
         {

@@ -115,8 +115,7 @@ namespace Ixtelin.Component.FPSServiceEx
         public IStreamingWrapper GetStreamingWrapper(StreamingPlatform platform)
         {
 
-            var streamingWrapper = streamingWrappers.FirstOrDefault(m => m.Plaform == platform);
-            return streamingWrapper;
+            return streamingWrappers.FirstOrDefault(m => m.Platform == platform);
         }
 
         #region Implement Public Method
@@ -393,8 +392,7 @@ namespace Ixtelin.Component.FPSServiceEx
             try
             {
                 await deleteStreamAccountSemaphoreSlim.WaitAsync();
-                var selectedAccount = FPSConfigManager.GetSelectedStreamingAccount();
-                return selectedAccount;
+                return FPSConfigManager.GetSelectedStreamingAccount();
             }
             catch (Exception ex)
             {
@@ -454,7 +452,7 @@ namespace Ixtelin.Component.FPSServiceEx
             bool result = false;
             if (CurrentStreamingAccount != null)
             {
-                var streamingWrapper = streamingWrappers.FirstOrDefault(m => m.Plaform == CurrentStreamingAccount.Platform);
+                var streamingWrapper = streamingWrappers.FirstOrDefault(m => m.Platform == CurrentStreamingAccount.Platform);
 
                 if (streamingWrapper != null)
                 {

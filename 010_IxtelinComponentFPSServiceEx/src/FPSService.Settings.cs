@@ -192,8 +192,7 @@ namespace Ixtelin.Component.FPSServiceEx
             if (cacheEncoderList != null)
             {
                 SetDefaultEncoder();
-                var tempList = EncoderListToPublich(cacheEncoderList);
-                return tempList;
+                return EncoderListToPublic(cacheEncoderList);
             }
             else
             {
@@ -216,15 +215,15 @@ namespace Ixtelin.Component.FPSServiceEx
             {
                 return null;
             }
-            var tempList = EncoderListToPublich(cacheEncoderList);
+            var publicList = EncoderListToPublic(cacheEncoderList);
             var result = new ApiResult<object>()
             {
                 ApiName = "GetEncoderList",
                 IsOk = true,
-                Result = tempList,
+                Result = publicList,
             };
             await FPSManagerWrapper.NotifyInGameAsync("ResponseApiResult", result);
-            return tempList;
+            return publicList;
         }
         internal async Task SetMicrophoneVolumeAsync(int volume, bool notifyJs = true, bool notifyCortex = true)
         {

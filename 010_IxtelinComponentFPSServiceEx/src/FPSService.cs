@@ -293,8 +293,7 @@ namespace Ixtelin.Component.FPSServiceEx {
         }
         internal Task<ActivationData> GetActivationInfo() {
             return Task.Run(() => {
-                var result = GetActivationInfoSync();
-                return result;
+                return GetActivationInfoSync();
             });
         }
         internal ActivationData GetActivationInfoSync() {

@@ -14,8 +14,7 @@ namespace Ixtelin.Component.FPSServiceEx
         /// <returns></returns>
         public static string JsonSerialize(object obj)
         {
-            string str = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None);
-            return str;
+            return JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None);
         }
 
         /// <summary>

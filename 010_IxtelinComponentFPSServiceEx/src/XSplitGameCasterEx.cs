@@ -1326,8 +1326,7 @@ namespace Ixtelin.Component.FPSServiceEx
             if (temp == null)
                 return null;
 
-            var result = temp.Where(m => !m.Key.ToUpperInvariant().Contains("VID_1532&PID_0D00")).ToList();
-            return result;
+            return temp.Where(m => !m.Key.ToUpperInvariant().Contains("VID_1532&PID_0D00")).ToList();
         }
         public async Task<List<Webcam>> GetVideoCards()
         {

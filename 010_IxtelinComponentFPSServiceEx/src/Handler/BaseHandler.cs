@@ -27,8 +27,7 @@ namespace Ixtelin.Component.FPSServiceEx.Handler
             IsBusy = true;
             try
             {
-                var resp = await DoExecuteAsync(pid, json);
-                return resp;
+                return await DoExecuteAsync(pid, json);
             }
             finally
             {

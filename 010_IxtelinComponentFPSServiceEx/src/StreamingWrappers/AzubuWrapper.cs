@@ -23,7 +23,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
         private StreamingChannel cacheChannel = null;
 
         private AzubuInfo _info;
-        public StreamingPlatform Plaform { get { return StreamingPlatform.Azubu; } }
+        public StreamingPlatform Platform { get { return StreamingPlatform.Azubu; } }
 
         public Task<bool> SetTitle(GameTitleInfo title)
         {

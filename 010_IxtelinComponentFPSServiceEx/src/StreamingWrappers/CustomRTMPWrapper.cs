@@ -22,7 +22,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
         #region IStreamingWrapper
 
 
-        public virtual Evnelia.Model.FPS.StreamingPlatform Plaform { get { return Evnelia.Model.FPS.StreamingPlatform.Custom; } }
+        public virtual Evnelia.Model.FPS.StreamingPlatform Platform { get { return Evnelia.Model.FPS.StreamingPlatform.Custom; } }
 
         public string ShareLink { get; private set; }
         public Task CloseChatAsync()
@@ -42,8 +42,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
         {
             return Task.Run<object>(() =>
             {
-                var token = parameter as CustomRTMPParameter;
-                return token;
+                return parameter as CustomRTMPParameter;
             });
         }
 
@@ -194,8 +193,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
 
         public async Task<bool> StopStreamingAsync()
         {
-            bool result = await XSplitGameCasterEx.Instance.StopStreamingAsync(false);
-            return result;
+            return await XSplitGameCasterEx.Instance.StopStreamingAsync(false);
         }
 
         #endregion

@@ -22,7 +22,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
         private static readonly string ApiUrl = ConfigurationManager.AppSettings["HitboxApiURL"] ?? "https://api.hitbox.tv";
         private static readonly string RtmpUrl = ConfigurationManager.AppSettings["HitboxRtmpURL"] ?? "rtmp://live.hitbox.tv/push";
 
-        public new Evnelia.Model.FPS.StreamingPlatform Plaform { get { return Evnelia.Model.FPS.StreamingPlatform.Hitbox; } }
+        public new Evnelia.Model.FPS.StreamingPlatform Platform { get { return Evnelia.Model.FPS.StreamingPlatform.Hitbox; } }
 
         /// <summary>The user's token for a login and password; null when refused.</summary>
         public async Task<NetworkResult<string>> GetToken(HitboxLoginParameter parameter)

@@ -9,7 +9,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
     /// <summary>A streaming platform: its account, login, channel title, broadcast and chat.</summary>
     public interface IStreamingWrapper
     {
-        StreamingPlatform Plaform { get; }
+        StreamingPlatform Platform { get; }
 
         string ShareLink { get; }
 

@@ -8,7 +8,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
     [Export(typeof(IStreamingWrapper))]
     class PandatvWrapper : CustomRTMPWrapper, IStreamingWrapper
     {
-        public new Evnelia.Model.FPS.StreamingPlatform Plaform { get { return Evnelia.Model.FPS.StreamingPlatform.Pandatv; } }
+        public new Evnelia.Model.FPS.StreamingPlatform Platform { get { return Evnelia.Model.FPS.StreamingPlatform.Pandatv; } }
 
         public new async System.Threading.Tasks.Task<NetworkResult<string>> SetAccountInfoAsync(object info)
         {

@@ -62,7 +62,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             get;
             private set;
         }
-        public StreamingPlatform Plaform
+        public StreamingPlatform Platform
         {
             get { return StreamingPlatform.Twitch; }
         }
@@ -238,8 +238,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
 
         public async Task<bool> StopStreamingAsync()
         {
-            bool res = await XSplitGameCasterEx.Instance.StopStreamingAsync();
-            return res;
+            return await XSplitGameCasterEx.Instance.StopStreamingAsync();
         }
 
         /// <summary>
@@ -466,8 +465,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
             query["client_id"] = TwitchWrapper.twitchClientId;
             query["redirect_uri"] = TwitchWrapper.twitchRedirect;
             var rt = query.QuerySync("twitch", "GetOAuthUri");
-            string uri = rt["uri"];
-            return uri;
+            return rt["uri"];
         }
 
         public async Task SetStreamingTimeoutAsync(int milliseconds)
@@ -553,8 +551,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
                 if (chatHelper != null)
                     await chatHelper.Stop();
                 chatHelper = new TwitchChatHelper(_info);
-                bool success = await chatHelper.Start(cacheChannel.Name);
-                return success;
+                return await chatHelper.Start(cacheChannel.Name);
             }
             else
                 return true;
@@ -580,8 +577,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
         {
             if (chatHelper == null)
                 return false;
-            bool success = await chatHelper.SendMessage(message);
-            return success;
+            return await chatHelper.SendMessage(message);
         }
     }
 }

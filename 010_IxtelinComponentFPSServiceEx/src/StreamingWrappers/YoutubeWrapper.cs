@@ -54,7 +54,7 @@ namespace Ixtelin.Component.FPSServiceEx.StreamingWrappers
         private YoutubeInfo _info;
         private YoutubeBroadcastEvent _broadcast;
 
-        public new Evnelia.Model.FPS.StreamingPlatform Plaform { get { return Evnelia.Model.FPS.StreamingPlatform.YouTube; } }
+        public new Evnelia.Model.FPS.StreamingPlatform Platform { get { return Evnelia.Model.FPS.StreamingPlatform.YouTube; } }
 
         public new string ShareLink { get; private set; }
 

@@ -36,8 +36,7 @@ namespace Ixtelin.Component.FPSServiceEx.Handler.ConsoleViewer
         protected override async Task<HandleResult> DoExecuteAsync(int pid, string json)
         {
             await FPSService.Instance.CloseConsoleViewerAsync(false);
-            HandleResult result = null;
-            return result;
+            return null;
         }
     }
 
@@ -52,8 +51,7 @@ namespace Ixtelin.Component.FPSServiceEx.Handler.ConsoleViewer
         protected override async Task<HandleResult> DoExecuteAsync(int pid, string json)
         {
             var size = await XSplitGameCasterEx.Instance.GetCaptureDeviceResolution();
-            HandleResult result = new HandleResult(true, size);
-            return result;
+            return new HandleResult(true, size);
         }
     }
 
@@ -88,8 +86,7 @@ namespace Ixtelin.Component.FPSServiceEx.Handler.ConsoleViewer
                 return null;
             await FPSService.Instance.SendAudioToStreamOnlyAsync(isEnable);
 
-            HandleResult result = null;
-            return result;
+            return null;
         }
     }
 }
