@@ -36,11 +36,11 @@ namespace Ixtelin.Component.FPSServiceEx
         {
             System.Diagnostics.Debug.WriteLine("DefaultSpeakerDeviceChanged");
 
-            if (isSetingDefaultSpeakerChanged) return;
-            isSetingDefaultSpeakerChanged = true;
+            if (isSettingDefaultSpeakerChanged) return;
+            isSettingDefaultSpeakerChanged = true;
             await GetSpeakerAsync();
             await SetDefaultSpeaker();
-            isSetingDefaultSpeakerChanged = false;
+            isSettingDefaultSpeakerChanged = false;
             await RaiseDeviceChanged();
         }
 

@@ -211,7 +211,7 @@ namespace Ixtelin.Component.FPSServiceEx {
         public event EventHandler DeviceChanged;
         DateTime lastDeviceChangedTime;
 
-        bool isSetingDefaultSpeakerChanged;
+        bool isSettingDefaultSpeakerChanged;
         bool isWebcamOpened;
         bool IsOpeningConsoleWindow;
 
@@ -356,7 +356,7 @@ namespace Ixtelin.Component.FPSServiceEx {
         internal string RemoveInvalidChars(string gameName) {
             if (string.IsNullOrEmpty(gameName)) return null;
             if (invalidChars != null) {
-                foreach (char invliadChar in invalidChars) gameName = gameName.Replace(invliadChar, ' ');
+                foreach (char invalidChar in invalidChars) gameName = gameName.Replace(invalidChar, ' ');
             }
             gameName = gameName.TrimEnd().TrimStart();
             return gameName;

@@ -1,7 +1,7 @@
 /*
  * Hosts a Chromium browser that walks the user through a platform's web login. The platform
  * constructor hooks FrameLoadStart, runs a visitor over the global cookies and opens the wrapper's
- * login URL. Each frame load is handed to the UI thread, where Handel reports the page title and
+ * login URL. Each frame load is handed to the UI thread, where Handle reports the page title and
  * asks FPSService whether the URL and title finish the login. A complete result with a code raises
  * LoginSuccess, and a complete result without one raises LoginFailed. An incomplete result waits
  * for the next navigation.
@@ -66,11 +66,11 @@ namespace Ixtelin.Component.FPSServiceEx.Controls
         {
             try
             {
-                // FrameLoadStart is raised off the WPF dispatcher thread, and Handel reads
+                // FrameLoadStart is raised off the WPF dispatcher thread, and Handle reads
                 // webBrowser.Title, so the work is queued onto the UI thread.
                 DispatcherHelper.CheckBeginInvokeAsyncOnUI(() =>
                 {
-                    Handel(e);
+                    Handle(e);
                 });
 
             }
@@ -79,23 +79,23 @@ namespace Ixtelin.Component.FPSServiceEx.Controls
             }
         }
 
-        private async void Handel(FrameLoadStartEventArgs e)
+        private async void Handle(FrameLoadStartEventArgs e)
         {
             var title = webBrowser.Title;
             RaiseWebBrowserNavigated(title);
             var wrapper = FPSService.Instance.GetStreamingWrapper(_platform);
 
-            bool isComplate = false;
+            bool isComplete = false;
             string code = null;
             // Runs for every frame load start, so a page with several frames queries the service
             // once per frame.
             var result = await FPSService.Instance.GetAuthCodeAsync(_platform, new StreamingLoginParameter { Url = e.Url, Title = title });
             if (result != null)
             {
-                isComplate = result.IsComplete;
+                isComplete = result.IsComplete;
                 code = result.Code;
             }
-            if (isComplate)
+            if (isComplete)
             {
                 if (!string.IsNullOrEmpty(code))
                 {

@@ -29,12 +29,12 @@ namespace Ixtelin.Component.FPSServiceEx.Handler
                     {
                         if (info.ActionType == ActionType.Reset)
                         {
-                            GameTitleInfo tileInfo = new GameTitleInfo()
+                            GameTitleInfo titleInfo = new GameTitleInfo()
                             {
                                 GameName = xsplitGame.wndname,
                                 Status = xsplitGame.wndname
                             };
-                            await FPSService.Instance.SetStreamingTitle(xsplitGame.wndname, tileInfo);
+                            await FPSService.Instance.SetStreamingTitle(xsplitGame.wndname, titleInfo);
                         }
                         info = FPSService.Instance.LastGameTitleInfo;
                     }

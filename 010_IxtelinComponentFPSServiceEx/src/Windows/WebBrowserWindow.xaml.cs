@@ -7,11 +7,11 @@ namespace Ixtelin.Component.FPSServiceEx.Windows
 {
 	public partial class WebBrowserWindow : Window
 	{
-		public WebBrowserWindow(string uri, string titile)
+		public WebBrowserWindow(string uri, string title)
 		{
 			InitializeComponent();
 			DeleteCookie();
-			this.lbHeader.TextParameter0 = titile;
+			this.lbHeader.TextParameter0 = title;
 			this.webBrowser.Address = uri;
 		}
 

@@ -30,11 +30,11 @@ namespace Ixtelin.Component.FPSServiceEx.Models.Native
             }
         }
 
-        public void OnOverlayEvent(string _evet, string code, string desc)
+        public void OnOverlayEvent(string _event, string code, string desc)
         {
             var handler = OverlayEvent;
             if (handler != null)
-                handler(this, new OverlayEventArgs(_evet, code, desc));
+                handler(this, new OverlayEventArgs(_event, code, desc));
         }
 
         public void OnStreamBandwidthUsage(string usage)
