@@ -52,7 +52,7 @@ namespace ElementSprite
                 return true;
             }
 
-            this._isStoped = false;
+            this._isStopped = false;
             if (this.State == ExecutorStates.Paused)
             {
                 this.Resume();
@@ -117,7 +117,7 @@ namespace ElementSprite
                     break;
                 }
 
-                if (this._isStoped)
+                if (this._isStopped)
                 {
                     isCompleted = false;
                     break;
@@ -147,7 +147,7 @@ namespace ElementSprite
 
         public override void Stop()
         {
-            this._isStoped = true;
+            this._isStopped = true;
             this._opacityExecutor.Stop();
             this._translateExecutor.Stop();
             this._scaleExecutor.Stop();
@@ -155,7 +155,7 @@ namespace ElementSprite
             this._skewExecutor.Stop();
         }
 
-        private bool _isStoped;
+        private bool _isStopped;
 
         private long _opacityTimestamp;
         private OpacityStageExecutor _opacityExecutor;
