@@ -17,7 +17,7 @@ namespace XSplitGameCasterLib
 
         void OnOverlayCallCustom(string name, string value, out string ret);
 
-        void OnOverlayEvent(string _evet, string code, string desc);
+        void OnOverlayEvent(string _event, string code, string desc);
 
         void OnStreamBandwidthUsage(string usage);
 
