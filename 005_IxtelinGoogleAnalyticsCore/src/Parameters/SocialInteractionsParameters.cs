@@ -25,18 +25,18 @@ namespace Ixtelin.GoogleAnalytics.Core.Parameters
         /// <summary>
         /// Initializes a new instance of <see cref="SocialInteractionsParameters"/> class.
         /// </summary>
-        /// <param name="socailNetwork">Social network</param>
+        /// <param name="socialNetwork">Social network</param>
         /// <param name="socialAction">Social action</param>
         /// <param name="socialActionTarget">Social action target</param>
         /// <exception cref="ArgumentNullException">
-        /// If <paramref name="socailNetwork"/> or <paramref name="socialAction"/>
+        /// If <paramref name="socialNetwork"/> or <paramref name="socialAction"/>
         /// or <paramref name="socialActionTarget"/> is null or empty.
         /// </exception>
-        public SocialInteractionsParameters(string socailNetwork, string socialAction, string socialActionTarget)
+        public SocialInteractionsParameters(string socialNetwork, string socialAction, string socialActionTarget)
         {
-            if (string.IsNullOrEmpty(socailNetwork))
+            if (string.IsNullOrEmpty(socialNetwork))
             {
-                throw new ArgumentNullException("socailNetwork");
+                throw new ArgumentNullException("socialNetwork");
             }
 
             if (string.IsNullOrEmpty(socialAction))
@@ -49,7 +49,7 @@ namespace Ixtelin.GoogleAnalytics.Core.Parameters
                 throw new ArgumentNullException("socialActionTarget");
             }
 
-            this.SocialNetwork = socailNetwork;
+            this.SocialNetwork = socialNetwork;
             this.SocialAction = socialAction;
             this.SocialActionTarget = socialActionTarget;
         }
