@@ -6,7 +6,7 @@ using XSplitServicesFrameworkLib;
 namespace Twitch
 {
     [Guid("6EE7F001-C7D7-4FA3-B721-C6F696AA0621"),
-    // Prevent explicit interface exposure to COM enviroment, its strongly recommended for your safety.
+    // Prevent explicit interface exposure to COM environment, its strongly recommended for your safety.
     ClassInterface(ClassInterfaceType.None),
     ComVisible(true)
     ]
